@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using fax.Classes;
 using fax.Classes.Misc;
 using fax.Classes.Common;
-using fax.Classes.Settings;
 
 namespace fax.Api
 {
@@ -24,7 +23,7 @@ namespace fax.Api
             WeltaLin.ApiResult res = WeltaLin.ApiClient.StaticApiCall("Common/ListSupportedFileTypes", apiData, true);
             // Returns null on any failure, with no report and no retry. Callers must check for
             // null.
-            if (res != null && res.State == WeltaLin.ApiCall.ApiResultState.Success)
+            if (res != null && res.State == WeltaLin.ApiResultState.Success)
             {
                 WeltaLin.ApiList list = res.GetList();
                 return list;
@@ -43,7 +42,7 @@ namespace fax.Api
             apiData.Add("file_uuid", file_uuid);
             // Returns null on failure rather than throwing.
             WeltaLin.DownloadedFile download = WeltaLin.ApiClient.StaticApiCall(apiData, "Common/GetFile", false);
-            if (download != null && download.State == WeltaLin.ApiCall.ApiResultState.Success)
+            if (download != null && download.State == WeltaLin.ApiResultState.Success)
             {
                 return download;
             }
@@ -86,7 +85,7 @@ namespace fax.Api
                     throw new Exception("Incorrect server response. Please try again later.");
                 }
             }
-            if (downloadedPreview.State != WeltaLin.ApiCall.ApiResultState.Success)
+            if (downloadedPreview.State != WeltaLin.ApiResultState.Success)
             {
                 throw new Exception(downloadedPreview.ErrorMessage);
             }
@@ -140,7 +139,7 @@ namespace fax.Api
                     throw new Exception(LanguageConstStrings.Current["TXT_ERROR_LISTPREGIONS_INCORRECT_RESPONCE"]);
                 }
             }
-            if (res.State != WeltaLin.ApiCall.ApiResultState.Success)
+            if (res.State != WeltaLin.ApiResultState.Success)
             {
                 throw new Exception(res.ErrorMessage);
             }
@@ -182,7 +181,7 @@ namespace fax.Api
                     throw new Exception(LanguageConstStrings.Current["TXT_ERROR_LISTPLANGS_INCORRECT_RESPONCE"]);
                 }
             }
-            if (res.State != WeltaLin.ApiCall.ApiResultState.Success)
+            if (res.State != WeltaLin.ApiResultState.Success)
             {
                 errorMessage = res.ErrorMessage;
                 throw new Exception(errorMessage);
@@ -218,7 +217,7 @@ namespace fax.Api
                     throw new Exception(LanguageConstStrings.Current["TXT_ERROR_LISTTIMEZONES_INCORRECT_RESPONCE"]);
                 }
             }
-            if (res.State != WeltaLin.ApiCall.ApiResultState.Success)
+            if (res.State != WeltaLin.ApiResultState.Success)
             {
                 AppUtility.SendErrorMessage(message, "");
                 throw new Exception(res.ErrorMessage);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using WeltaLin;
-using Download;
 
 using fax.Classes.Misc;
 using fax.Classes;
@@ -44,7 +43,7 @@ namespace fax.Api
             }
         }
 
-        public static ApiResult AddRecipient(string number, string name, VersionOS os, Fax.enumRecipientType type)
+        public static ApiResult AddRecipient(string number, string name, VersionOS os, fax.Classes.Fax.enumRecipientType type)
         {
             SortedDictionary<String, Object> apiData =
                 new SortedDictionary<String, Object>(StringComparer.CurrentCultureIgnoreCase) {
@@ -65,7 +64,7 @@ namespace fax.Api
             }
             // None means "no origin": the key is left out entirely rather than sent as the text
             // "None".
-            if (type !=  Fax.enumRecipientType.None)
+            if (type !=  fax.Classes.Fax.enumRecipientType.none)
             {
                 // The enum member's name is sent as text, so renaming a member changes the value
                 // the service receives.

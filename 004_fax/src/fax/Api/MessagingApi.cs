@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using WeltaLin;
-using Download;
 
 using fax.Classes.Misc;
 using fax.Classes;

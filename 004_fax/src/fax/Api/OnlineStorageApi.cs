@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using WeltaLin;
-using Download;
 using fax.Classes.Misc;
 
 namespace fax.Api

@@ -77,7 +77,7 @@ namespace fax.Api
             ApiResult result = ApiClient.StaticApiCall("Session/ListChanges", parameters, false);
             // A null result and any state other than Complete both give false. Failures and
             // incomplete calls therefore cannot be told apart.
-            if(result != null && result.State == ApiResult.Result.Complete)
+            if(result != null && result.State == ApiResultState.Success)
                 return true;
 
             return false;
@@ -89,7 +89,7 @@ namespace fax.Api
 
             // The same rule applies: true only when the state is Complete.
             ApiResult result = ApiClient.StaticApiCall("Session/Ping", parameters, false);
-            if (result != null && result.State == ApiResult.Result.Complete)
+            if (result != null && result.State == ApiResultState.Success)
                 return true;
 
             return false;
@@ -106,7 +106,7 @@ namespace fax.Api
             parameters.Add("append", append);
 
             ApiResult result = ApiClient.StaticApiCall("Session/RegisterListener", parameters, false);
-            if (result != null && result.State == ApiResult.Result.Complete)
+            if (result != null && result.State == ApiResultState.Success)
                 return true;
 
             return false;

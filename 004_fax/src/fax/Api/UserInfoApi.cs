@@ -125,7 +125,7 @@ namespace fax.Api
 
             // A failure state from the service is passed through as its own message, not the
             // localized one.
-            if (result.State != ApiResultState.success)
+            if (result.State != ApiResultState.Success)
                 return result.ErrorMessage;
             else
                 return "";
@@ -162,7 +162,7 @@ namespace fax.Api
                 }
 
             }
-            if (callResult.State != ApiResultState.success)
+            if (callResult.State != ApiResultState.Success)
                 throw new Exception(callResult.ErrorMessage);
             // The cover entries are read from the "Covers" list of the response.
             return callResult.GetList("Covers");
@@ -205,7 +205,7 @@ namespace fax.Api
                 }
             }
 
-            if (result.State != ApiResultState.success)
+            if (result.State != ApiResultState.Success)
                 return result.ErrorMessage;
             else
                 return "";
@@ -244,7 +244,7 @@ namespace fax.Api
                 }
             }
 
-            if (result.State != ApiResultState.success)
+            if (result.State != ApiResultState.Success)
                 return result.ErrorMessage;
             else
                 return "";

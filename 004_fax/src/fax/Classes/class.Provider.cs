@@ -49,7 +49,7 @@ namespace fax.Classes
                 return;
             }
             // A failed download is silent; only a null result is reported.
-            if (dFile.State != DownloadedFile.States.Success) return;
+            if (dFile.State != ApiResultState.Success) return;
             UpdateImagePath(dFile);            
         }
 

@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using fax.Classes.Fax;
 using fax.Classes.Fax.Base;
 using fax.Classes.FaxCmd;
-using fax.Classes.FaxRecipients;
-using fax.Classes.FileTable;
-using fax.Classes.PaginationController;
 using fax.Classes.Shopping;
 using fax.Classes.User;
 

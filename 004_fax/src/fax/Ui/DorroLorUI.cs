@@ -1,10 +1,7 @@
 using System.Windows;
 using System.Windows.Forms;
 using fax.Classes;
-using fax.Classes.FaxRecipients;
-using fax.Classes.PaginationController;
 using fax.Ui.Controls;
-using fax.Ui.Controls.FilePanelItem;
 using fax.Ui.MainMenuPanels;
 
 namespace fax.Ui {

@@ -7,8 +7,6 @@ using System.Globalization;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using fax.Properties;
-using fax.Ui.Misc;
-using fax.Misc;
 using fax.Api;
 using fax.Classes.Misc;
 using WeltaLin;
@@ -238,7 +236,7 @@ namespace fax.Ui
             {
             }
             var result = CommonApi.ListVersions(os);
-            if (result == null || result.State != ApiResultState.Processed)
+            if (result == null || result.State != ApiResultState.Success)
             {
                 string msg = "";
                 msg = "file: fax.Ui.frmContainer.cs\nfunction: CommonApi.ListVersions(os);\ncause: result == " + ((result == null) ? "null\n" : result.State + "\n");

@@ -118,7 +118,7 @@ namespace fax.Classes.Common
 
                 // On a failure state the cache is left empty, not filled with USD. The string[]
                 // overload then returns null.
-                if (list.State != ApiResultState.success)
+                if (list.State != ApiResultState.Success)
                 {
                     AppUtility.DisplayError(list.ErrorMessage);
                     return Currencies;

@@ -89,7 +89,7 @@ namespace fax.Classes.Fax
         public string GetPreview()
         {
             DownloadedFile downloadedPreview = CommonApi.GetFile(this.PreviewId);
-            if (downloadedPreview == null || downloadedPreview.State != ApiState.SUCCESS || downloadedPreview.FileData == null)
+            if (downloadedPreview == null || downloadedPreview.State != ApiResultState.Success || downloadedPreview.FileData == null)
             {
                 string file = "file: fax.Classes.Fax.Cover.cs\n";
                 string function = "function: CommonApi.GetFile(PreviewId);\n";

@@ -1,10 +1,5 @@
 using fax.Classes.Fax.Base;
 using fax.Classes.FaxCmd;
-using fax.Classes.FaxRecipients;
-using fax.Classes.FileTable;
-using fax.Classes.DorroLorData;
-using fax.Classes.PaginationController;
-using fax.Classes.SelectedFiles;
 using fax.Classes.Shopping;
 using fax.Classes.User;
 using fax.Properties;

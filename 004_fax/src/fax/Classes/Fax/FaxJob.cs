@@ -255,7 +255,7 @@ namespace fax.Classes.Fax
             if (result == null)
                 return;
 
-            if (result.State == ApiState.SUCCESS)
+            if (result.State == ApiResultState.Success)
             {
                 SetState(result["FaxContainer", "state"]);
             }
@@ -316,7 +316,7 @@ namespace fax.Classes.Fax
             }
             // Returns "" both on success and when the recipient was not in the list, and the
             // server error text otherwise.
-            if (res.State == ApiState.SUCCESS)
+            if (res.State == ApiResultState.Success)
             {
                 _recipients.Remove(recipient);
             }
@@ -365,7 +365,7 @@ namespace fax.Classes.Fax
                     return LanguageConstStrings.Current["TXT_ERROR_ADDRECIPIENT_INCORRECT_RESPONCE"];
             }
             
-            if (addResult.State == ApiState.SUCCESS)
+            if (addResult.State == ApiResultState.Success)
             {
                 recipient.Uuid = addResult["FaxRecipient", "uuid"];
                 recipient.Country = addResult["FaxRecipient", "country"];
@@ -434,7 +434,7 @@ namespace fax.Classes.Fax
                     throw new Exception(LanguageConstStrings.Current["TXT_ERROR_ADDFILE_INCORRECT_RESPONCE"]);
             }
 
-            if (result.State == ApiState.SUCCESS)
+            if (result.State == ApiResultState.Success)
             {
                 // Only successfully added files are put in Files.
                 File file = new File(result["FaxContainerFile"], fileToUpload, app, appVersion);
@@ -471,7 +471,7 @@ namespace fax.Classes.Fax
                 if (result == null)
                     throw new Exception(LanguageConstStrings.Current["TXT_ERROR_ADDONOINEFILE_INCORRECT_RESPONCE"]);
             }
-            if (result.State == ApiState.SUCCESS)
+            if (result.State == ApiResultState.Success)
             {
                 File file = new File(result["FaxContainerFile"], "");
                 Files.Add(file);
@@ -517,7 +517,7 @@ namespace fax.Classes.Fax
             _files.Remove(fileToRemove);
 
 
-            if (result.State == ApiState.SUCCESS)
+            if (result.State == ApiResultState.Success)
             {
                 return "";
             }

@@ -56,7 +56,7 @@ namespace fax.Classes.Fax
         public bool IsSlowNumber()
         {
             ApiResult result = global::fax.Api.NumberInfoApi.GetPagePrice(FaxNumber);
-            if (result == null || result.State != ApiState.SUCCESS)
+            if (result == null || result.State != ApiResultState.Success)
             {
                 //Error
                 string file = "file: fax.Classes.Fax.Numbers.cs\n";

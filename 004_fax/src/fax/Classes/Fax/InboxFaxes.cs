@@ -85,7 +85,7 @@ namespace fax.Classes.Fax
                         return;
                     }
                 }
-                if (result.State == ApiState.SUCCESS)
+                if (result.State == ApiResultState.Success)
                 {
                     string number = result["Price", "formatted_number"];
                     if (number != "")

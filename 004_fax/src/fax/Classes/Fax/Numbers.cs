@@ -545,7 +545,7 @@ namespace fax.Classes.Fax
                 throw new Exception("Incorrect server response. Please try again later.");
             }
 
-            if (result.State != WeltaLin.ApiErrorState.Success)
+            if (result.State != WeltaLin.ApiResultState.Success)
                 throw new Exception(result.ErrorMessage);
 
             // Returns the country code that the service places under NumberInfo, which

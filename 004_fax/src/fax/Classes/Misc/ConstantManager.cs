@@ -712,7 +712,7 @@ namespace fax.Classes.Misc
                     // that list is never fetched, so new interface texts must be added there
                     // first.
                     ApiResult res = CommonApi.ListStrings(_constantList, CultureID, false);
-                    if (res != null && res.State == ApiResult.STATE.COMPLETE)
+                    if (res != null && res.State == ApiResultState.Success)
                     {
                         ApiList strings = res.GetList("Strings");
                         if (strings == null)
@@ -753,7 +753,7 @@ namespace fax.Classes.Misc
                             // whatever Load put into Current.
                             return true;
                         }
-                        else if (res.State != ApiResult.STATE.COMPLETE)
+                        else if (res.State != ApiResultState.Success)
                         {
                             // A result that came back but did not complete is shown to the user
                             // and reported as a failure.
@@ -843,7 +843,7 @@ namespace fax.Classes.Misc
             try
             {
                 // Initialize the WebRequest.
-                var reader = new XmlTextReader(new WebClient().OpenRead("http://freegeoip.net/xml/"));
+                var reader = new XmlTextReader(new WebClient().OpenRead(System.Configuration.ConfigurationManager.AppSettings["GeoLocationUrl"] ?? "http://freegeoip.net/xml/"));
                 // Setting the resolver to null stops the reader from fetching any DTD or external
                 // entity that the response names.
                 reader.XmlResolver = null;

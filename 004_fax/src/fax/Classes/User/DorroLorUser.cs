@@ -4,7 +4,6 @@ using fax.Api;
 using WeltaLin;
 using fax.Classes.Misc;
 using fax.Classes.Common;
-using fax.Classes.Files;
 using System.Windows.Forms;
 using System.Globalization;
 
@@ -327,7 +326,7 @@ namespace fax.Classes.User
                     throw new Exception(LanguageConstStrings.Current["TXT_ERROR_HASPLAN_INCORRECT_RESPONCE"]);
                 }
             }
-            else if (res.State != ApiCall.ApiResultState.Success)
+            else if (res.State != ApiResultState.Success)
             {
                 throw new Exception(res.ErrorMessage);
             }          
@@ -359,7 +358,7 @@ namespace fax.Classes.User
             }
             // The retries can all return null, so this must be checked before reading the response
             // XML.
-            if (res != null && res.State != ApiCall.ApiResultState.Success)
+            if (res != null && res.State != ApiResultState.Success)
             {
                 message = "file: fax.Classes.User.DorroLorUser.cs\n" +
                         "function: SessionApi.Logout();\n"+
@@ -397,7 +396,7 @@ namespace fax.Classes.User
                     throw new Exception(LanguageConstStrings.Current["TXT_ERROR_CULTURE_INCORRECT_RESPONCE"]);
                 }
             }
-            if (res.State != ApiCall.ApiResultState.Success)
+            if (res.State != ApiResultState.Success)
             {
                 throw new Exception(res.ErrorMessage);
             }
@@ -477,7 +476,7 @@ namespace fax.Classes.User
                     throw new Exception(LanguageConstStrings.Current["TXT_ERROR_NOTIFY_INCORRECT_RESPONCE"]);
                 }
             }
-            if (res.State != ApiCall.ApiResultState.Success)
+            if (res.State != ApiResultState.Success)
             {
                 throw new Exception(res.ErrorMessage);
             }
@@ -607,7 +606,7 @@ namespace fax.Classes.User
                     return LanguageConstStrings.Current["TXT_ERROR_TESTMESSAGE_INCORRECT_RESPONCE"];
                 }
             }
-            if (res.State != ApiCall.ApiResultState.Success)
+            if (res.State != ApiResultState.Success)
             {
                 return res.ErrorMessage;
             }
@@ -642,7 +641,7 @@ namespace fax.Classes.User
                     return _currentUser;//ошибка
                 }
             }
-            else if (res.State != ApiCall.ApiResultState.Success)
+            else if (res.State != ApiResultState.Success)
             {
                 throw new Exception(res.ErrorMessage);
             }
@@ -709,7 +708,7 @@ namespace fax.Classes.User
                 AppUtility.SendErrorMessage(message, "");
                 return null;
             }
-            if (res.State != ApiCall.ApiResultState.Success)
+            if (res.State != ApiResultState.Success)
             {
                 return null;
             }
@@ -737,7 +736,7 @@ namespace fax.Classes.User
         {
             ApiResult res = SessionApi.VerifyUser(username, password);
             string message = "";
-            if (res == null || res.State != ApiCall.ApiResultState.Success)
+            if (res == null || res.State != ApiResultState.Success)
             {
                 if (res == null)
                 {
@@ -815,7 +814,7 @@ namespace fax.Classes.User
                 }
             }
             
-            if (res.State != ApiCall.ApiResultState.Success)
+            if (res.State != ApiResultState.Success)
             {
                 throw new Exception(res.ErrorMessage);
             }

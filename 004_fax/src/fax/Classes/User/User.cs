@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using fax.Classes;
-using fax.Classes.DorroLorData;
 using fax.Properties;
 using WeltaLin;
 

@@ -1,13 +1,7 @@
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
-using fax.Classes.FileTable;
-using fax.Classes.PaginationController;
-using fax.Classes.PaginationController.Base;
 using fax.Properties;
-using fax.Ui.Controls.FilePanelItem;
-using fax.Ui.ControlsInterfaces;
-using fax.Ui.Panel;
 
 namespace fax.Ui.Controls
 {

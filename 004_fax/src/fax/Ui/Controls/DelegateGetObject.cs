@@ -1,5 +1,3 @@
-using fax.Classes.PaginationController;
-using fax.Ui.Controls.SelectedFilePanelItem;
 using WeltaLin;
 
 namespace fax.Ui.Controls

@@ -1,10 +1,5 @@
-using fax.Classes.FileTable;
-using fax.Classes.PaginationController;
 using fax.Classes.Fax;
 using fax.Classes.User;
-using fax.Classes.SelectedFiles;
-using fax.Classes.FaxRecipients;
-using fax.Classes.History;
 
 namespace fax.Ui.MainMenuPanels
 {

@@ -1,4 +1,3 @@
-using fax.Classes.AppEnv;
 using fax.Classes.Fax;
 using fax.Classes.FaxCmd;
 using fax.Classes.Misc;
@@ -62,7 +61,6 @@ namespace fax.Ui.MainMenuPanels
             // stop loading, so no thread keeps feeding a panel being torn down.
             StopThreads();
             StopLoadData();
-            Dispose();
             GC.Collect();
         }
 

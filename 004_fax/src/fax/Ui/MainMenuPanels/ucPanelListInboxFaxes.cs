@@ -47,7 +47,7 @@ namespace fax.Ui.MainMenuPanels
             }
             // An error is shown only when the service answered with a non-OK state. The list is
             // still rebuilt from whatever the answer holds.
-            if ((result != null) && (result.State != WeltaLin.ApiResult.ResultState.OK)) AppUtility.DisplayError(result.ErrorMessage);
+            if ((result != null) && (result.State != WeltaLin.ApiResultState.Success)) AppUtility.DisplayError(result.ErrorMessage);
 
             // The list is cleared before refilling so that each tick does not append the same page
             // again.

@@ -37,7 +37,7 @@ namespace fax.Ui.MainMenuPanels
                 }
             }
 
-            if (result != null) if ((WeltaLin.eState)result.State != WeltaLin.eState.Success)
+            if (result != null) if (result.State != WeltaLin.ApiResultState.Success)
                 {
                     AppUtility.DisplayError(result.ErrorMessage);
                 }

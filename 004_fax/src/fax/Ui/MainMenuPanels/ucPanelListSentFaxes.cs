@@ -2,7 +2,6 @@ using fax.Api;
 using fax.Classes.Fax;
 using fax.Classes.Fax.Base;
 using fax.Classes.Misc;
-using fax.Classes.Printing;
 using System;
 using System.Windows.Forms;
 using WeltaLin;
@@ -42,7 +41,7 @@ namespace fax.Ui.MainMenuPanels
             }
             // A non-null result with a failed state still goes on to the parsing below after the
             // error is shown.
-            if (result != null && result.State != ApiResult.Success)
+            if (result != null && result.State != ApiResultState.Success)
             {
                 AppUtility.DisplayError(result.ErrorMessage);
             }

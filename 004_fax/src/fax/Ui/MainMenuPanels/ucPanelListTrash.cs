@@ -2,7 +2,6 @@ using fax.Api;
 using fax.Classes.Fax;
 using fax.Classes.Fax.Base;
 using fax.Classes.Misc;
-using fax.Classes.Printing;
 using System;
 using System.Windows.Forms;
 using WeltaLin;
@@ -39,7 +38,7 @@ namespace fax.Ui.MainMenuPanels
                         break;
                 }
             }
-            if (result != null && result.State != ApiResult.Success)
+            if (result != null && result.State != ApiResultState.Success)
             {
                 AppUtility.DisplayError(result.ErrorMessage);
             }

@@ -75,7 +75,7 @@ namespace fax.Classes.Fax.Base
             DownloadedFile download = null;
             try
             {
-                if (File.Exists(frmContainer.PathDirView + "\\Preview\\" + Uuid + ".png"))
+                if (System.IO.File.Exists(frmContainer.PathDirView + "\\Preview\\" + Uuid + ".png"))
                 {
                     PreviewFile = frmContainer.PathDirView + "\\Preview\\" + Uuid + ".png";
                     return;
