@@ -60,19 +60,29 @@ namespace FaxService
 
         public static void Main(string[] args)
         {
-            string data = args[1];
+            Start(args[0], args[1]);
+            Console.WriteLine("FaxService listening on 127.0.0.1:" + args[0] + ", data in " + args[1]);
+            System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+        }
+
+        /// <summary>Serves on 127.0.0.1:port until the listener is stopped.</summary>
+        public static HttpListener Start(string port, string data)
+        {
             if (!Directory.Exists(data))
-                Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), data);
+                Copy(Path.Combine(Path.GetDirectoryName(new Uri(typeof(Service).Assembly.CodeBase).LocalPath), "data"), data);
             Service service = new Service(data);
             HttpListener listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + args[0] + "/");
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
-            Console.WriteLine("FaxService listening on 127.0.0.1:" + args[0] + ", data in " + data);
-            while (true)
+            new System.Threading.Thread(() =>
             {
-                HttpListenerContext context = listener.GetContext();
-                System.Threading.ThreadPool.QueueUserWorkItem(o => service.Serve(context));
-            }
+                while (listener.IsListening)
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    System.Threading.ThreadPool.QueueUserWorkItem(o => service.Serve(context));
+                }
+            }) { IsBackground = true }.Start();
+            return listener;
         }
 
         static void Copy(string from, string to)
@@ -87,10 +97,13 @@ namespace FaxService
         void Serve(HttpListenerContext context)
         {
             Reply reply;
+            string route = context.Request.Url.AbsolutePath.Trim('/');
+            // a call that may change what a cached list holds tells the client to drop its cache
+            if (!Regex.IsMatch(route, "/(List|Get|Has)"))
+                context.Response.AddHeader("X-Clear-Cache", "1");
             try
             {
                 Request request = Read(context.Request);
-                string route = context.Request.Url.AbsolutePath.Trim('/');
                 lock (_lock)
                 {
                     reply = Handle(route, request);
