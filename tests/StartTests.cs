@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using fax.Classes.Misc;
+using fax.Classes.ThreadArgs;
+using fax.Ui;
+using WeltaLin;
+using Xunit;
+
+namespace DorroLor.Tests
+{
+    [Collection("service")]
+    public class StartTests
+    {
+        private readonly ServiceFixture service;
+
+        public StartTests(ServiceFixture service)
+        {
+            this.service = service;
+            LanguageConstStrings.Load("en");
+            UserConstStrings.Load();
+        }
+
+        /// <summary>Shows the screen in a window, lets it run until it ends, and gives its result.</summary>
+        private static UcResult Run(ucBaseControl screen, Action<ucBaseControl> act, Func<ucBaseControl, bool> until = null)
+        {
+            Form form = new Form();
+            form.Controls.Add(screen);
+            form.Show();
+            act(screen);
+            DateTime end = DateTime.Now.AddSeconds(10);
+            while (!screen.IsDisposed && (until == null || !until(screen)) && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return screen.UcReturn;
+        }
+
+        private static void Type(Control screen, string name, string text)
+        {
+            screen.Controls.Find(name, true)[0].Text = text;
+        }
+
+        private static void Click(Control screen, string name)
+        {
+            ((Button)screen.Controls.Find(name, true)[0]).PerformClick();
+        }
+
+        private static string Error(Control screen)
+        {
+            return screen.Controls.Find("lblError", true)[0].Text;
+        }
+
+        [Fact]
+        public void SignUpThenLogInWithAWrongAndTheRightPassword()
+        {
+            string email = Guid.NewGuid().ToString("N") + "@example.com";
+            ucSignUp signUp = new ucSignUp();
+            Run(signUp, s => { Type(s, "txtName", "Ann"); Type(s, "txtEmail", email); Type(s, "txtPassword", "a"); Type(s, "txtPasswordRepeat", "b"); Click(s, "btnSubmit"); }, s => Error(s) != "");
+            Assert.Equal("The passwords do not match.", Error(signUp));
+            Assert.Equal(UcResult.MainMenu, Run(new ucSignUp(), s => { Type(s, "txtName", "Ann"); Type(s, "txtEmail", email); Type(s, "txtPassword", "pw"); Type(s, "txtPasswordRepeat", "pw"); Click(s, "btnSubmit"); }));
+
+            ucLogin login = new ucLogin("en");
+            Run(login, s => { Type(s, "txtUsername", email); Type(s, "txtPassword", "wrong"); Click(s, "btnLogin"); }, s => Error(s) != "");
+            Assert.Equal("Wrong user name or password.", Error(login));
+            Assert.Equal(UcResult.MainMenu, Run(new ucLogin("en"), s => { Type(s, "txtUsername", email); Type(s, "txtPassword", "pw"); Click(s, "btnLogin"); }));
+        }
+
+        [Fact]
+        public void TheMainMenuSignsOut()
+        {
+            fax.Classes.User.DorroLorUser.Create("Ann", "pw", Guid.NewGuid().ToString("N") + "@example.com", "en-US");
+            Assert.Equal(UcResult.Login, Run(new ucMainMenu(), s => Click(s, "btnSignOut")));
+        }
+
+        [Fact]
+        public void ALaterInstanceHandsItsArgumentsOver()
+        {
+            string[] received = null;
+            using (Server server = Server.Create("test_" + Guid.NewGuid().ToString("N")))
+            {
+                string name = (string)typeof(Server).GetField("pipeName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(server);
+                server.OnAppendArgs += args => received = args;
+                server.Start();
+                new Client(name.Substring("DorroLor_".Length)).Send(new[] { "file=/tmp/a b.pdf", "recipient=4930555000;Bob" });
+                for (int i = 0; i < 100 && received == null; i++)
+                    Thread.Sleep(50);
+            }
+            Assert.Equal(new[] { "file=/tmp/a b.pdf", "recipient=4930555000;Bob" }, received);
+        }
+
+        [Fact]
+        public void AnErrorReportIsKeptUntilTheServiceAnswers()
+        {
+            System.IO.File.Delete(fax.Ui.frmContainer.PathFileErrors);
+            ApiClient.Init("test-app", "test-secret", "http://127.0.0.1:1/");
+            AppUtility.SendErrorMessage("report one", "subject");
+            Assert.Contains("report one", System.IO.File.ReadAllText(fax.Ui.frmContainer.PathFileErrors));
+            ApiClient.Init("test-app", "test-secret", service.Url);
+            AppUtility.SendErrorMessages();
+            Assert.False(System.IO.File.Exists(fax.Ui.frmContainer.PathFileErrors));
+            Assert.Contains("report one", System.IO.File.ReadAllText(Path.Combine(service.DataDir, "state.xml")));
+        }
+    }
+}
