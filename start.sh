@@ -14,4 +14,7 @@ if ! (exec 3<>/dev/tcp/127.0.0.1/$PORT) 2>/dev/null; then
   mono stubs/FaxService/bin/Debug/net48/FaxService.exe $PORT "$DATA" &
   sleep 2
 fi
-exec mono $BIN/fax.exe "$@"
+# Mono names every other Mono process after its runtime binary; a copy of it named fax lets a
+# later fax.exe find this one by name (Program.CheckRunning) and hand its arguments over.
+[ -x $BIN/fax ] || cp "$(readlink -f "$(command -v mono)")" $BIN/fax
+exec $BIN/fax $BIN/fax.exe "$@"
