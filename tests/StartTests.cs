@@ -106,3 +106,44 @@ namespace DorroLor.Tests
         }
     }
 }
+
+namespace DorroLor.Tests
+{
+    [Collection("service")]
+    public class VersionCheckTests
+    {
+        private readonly ServiceFixture service;
+
+        public VersionCheckTests(ServiceFixture service)
+        {
+            this.service = service;
+            LanguageConstStrings.Load("en");
+        }
+
+        /// <summary>frmContainer.CheckVersion on a new window, as its Load runs it</summary>
+        private sbyte CheckVersion()
+        {
+            frmContainer form = new frmContainer();
+            IntPtr handle = form.Handle;
+            return (sbyte)typeof(frmContainer).GetMethod("CheckVersion", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, null);
+        }
+
+        [Fact]
+        public void ANewerClientIsOfferedAndTheSameVersionGoesOn()
+        {
+            string versions = Path.Combine(service.DataDir, "versions.xml");
+            string text = System.IO.File.ReadAllText(versions);
+            try
+            {
+                Assert.Equal(1, CheckVersion());
+                System.IO.File.WriteAllText(versions, text.Replace("Application=\"WindowsClient\" Version=\"1.0.0\"", "Application=\"WindowsClient\" Version=\"9.0.0\""));
+                Assert.Equal(0, CheckVersion());
+                Assert.IsType<ucCheckVersion>(frmContainer.CurrentPage);
+            }
+            finally
+            {
+                System.IO.File.WriteAllText(versions, text);
+            }
+        }
+    }
+}

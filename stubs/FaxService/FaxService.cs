@@ -204,6 +204,7 @@ namespace FaxService
                 case "Common/ListTimezones": return ListTimezones(r);
                 case "Common/GetPagePreview": return Png(int.Parse(r["max_width"]), int.Parse(r["max_height"]), r["uuid"] + ".png");
                 case "Common/GetFile": return GetFile(r);
+                case "OnlineStorage/GetProviderLogo": return Png(int.Parse(r["size"]), int.Parse(r["size"]), r["provider"] + ".png");
                 case "Error/LogError": _state.Root.Add(new XElement("error", new XAttribute("code", r["code"]), new XAttribute("data", r["data"]), r["message"])); return Ok();
                 case "Contacts/ListContacts": return Ok(new XElement("Contacts", Contacts(r.User).Select(c => new XElement(c))));
                 case "Contacts/AddContact": return AddContact(r);
