@@ -8,6 +8,7 @@ using fax.Classes.ThreadArgs;
 using fax.Ui;
 using WeltaLin;
 using Xunit;
+using static DorroLor.Tests.Screens;
 
 namespace DorroLor.Tests
 {
@@ -21,37 +22,6 @@ namespace DorroLor.Tests
             this.service = service;
             LanguageConstStrings.Load("en");
             UserConstStrings.Load();
-        }
-
-        /// <summary>Shows the screen in a window, lets it run until it ends, and gives its result.</summary>
-        private static UcResult Run(ucBaseControl screen, Action<ucBaseControl> act, Func<ucBaseControl, bool> until = null)
-        {
-            Form form = new Form();
-            form.Controls.Add(screen);
-            form.Show();
-            act(screen);
-            DateTime end = DateTime.Now.AddSeconds(10);
-            while (!screen.IsDisposed && (until == null || !until(screen)) && DateTime.Now < end)
-            {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-            return screen.UcReturn;
-        }
-
-        private static void Type(Control screen, string name, string text)
-        {
-            screen.Controls.Find(name, true)[0].Text = text;
-        }
-
-        private static void Click(Control screen, string name)
-        {
-            ((Button)screen.Controls.Find(name, true)[0]).PerformClick();
-        }
-
-        private static string Error(Control screen)
-        {
-            return screen.Controls.Find("lblError", true)[0].Text;
         }
 
         [Fact]

@@ -633,8 +633,8 @@ namespace FaxService
         #region history
         Reply ListFaxes(Request r, string list, string box)
         {
-            // a fax in the outbox is sent on the next look at the history
-            foreach (XElement queued in r.User.Elements("fax").Where(f => (string)f.Attribute("box") == "outbox").ToList())
+            // a queued fax in the outbox is sent on the next look at another list; one waiting for later stays
+            foreach (XElement queued in r.User.Elements("fax").Where(f => box != "outbox" && (string)f.Attribute("state") == "in_queue").ToList())
             {
                 queued.SetAttributeValue("box", "sent");
                 queued.SetAttributeValue("state", "success");

@@ -21,6 +21,7 @@ namespace fax.Ui
         private Label lblUser = new Label { Name = "lblUser", AutoSize = true };
         private Label lblCredit = new Label { Name = "lblCredit", AutoSize = true };
         private FlowLayoutPanel menu = new FlowLayoutPanel { Name = "menu", Dock = DockStyle.Left, Width = 180, FlowDirection = FlowDirection.TopDown };
+        private FlowLayoutPanel settingsMenu = new FlowLayoutPanel { Name = "settingsMenu", AutoSize = true, FlowDirection = FlowDirection.TopDown, Visible = false };
         private System.Windows.Forms.Panel content = new System.Windows.Forms.Panel { Name = "content", Dock = DockStyle.Fill };
 
         public ucMainMenu()
@@ -29,6 +30,13 @@ namespace fax.Ui
             menu.Controls.Add(lblUser);
             menu.Controls.Add(lblCredit);
             lblUser.Text = user.Name;
+            AddButton("btnInbox", "BTN_INBOX", () => ShowPanel(new ucPanelListInboxFaxes()));
+            AddButton("btnOutbox", "BTN_OUTBOX", () => ShowPanel(new ucPanelListOutboxFaxes()));
+            AddButton("btnSent", "BTN_SENT", () => ShowPanel(new ucPanelListSentFaxes()));
+            AddButton("btnTrash", "BTN_TRASH", () => ShowPanel(new ucPanelListTrash()));
+            AddButton("btnSettings", "BTN_SETTINGS", () => settingsMenu.Visible = !settingsMenu.Visible);
+            menu.Controls.Add(settingsMenu);
+            AddButton("btnSettingsRecipients", "TXT_RECIPIENTS", () => ShowPanel(new ucPanelSettingsRecipients()), settingsMenu);
             AddButton("btnSignOut", "TXT_SIGNOUT", SignOut);
             Controls.Add(content);
             Controls.Add(menu);
@@ -53,11 +61,11 @@ namespace fax.Ui
             }) { IsBackground = true }.Start();
         }
 
-        private Button AddButton(string name, string key, Action click)
+        private Button AddButton(string name, string key, Action click, FlowLayoutPanel parent = null)
         {
-            Button button = new Button { Name = name, Width = 160, Text = LanguageConstStrings.Current[key] };
+            Button button = new Button { Name = name, Width = parent == null ? 160 : 140, Text = LanguageConstStrings.Current[key] };
             button.Click += (o, e) => click();
-            menu.Controls.Add(button);
+            (parent ?? menu).Controls.Add(button);
             return button;
         }
 
@@ -72,6 +80,7 @@ namespace fax.Ui
             panel.OnStopLoadData += () => StopLoadData();
             panel.Disposed += Panel_Disposed;
             CurrentPage = panel;
+            panel.Size = content.ClientSize;
             content.Controls.Add(panel);
         }
 

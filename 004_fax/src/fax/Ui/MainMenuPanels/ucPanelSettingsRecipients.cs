@@ -92,7 +92,7 @@ namespace fax.Ui.MainMenuPanels
                     int k = 0;
                     // The loop below re-checks the abort flag before each deletion, so a cancel
                     // lets the deletion already in progress finish and stops before the next one.
-                    progressBar.Maximum = CheckedRecipients.Count - 1;
+                    progressBar.Maximum = CheckedRecipients.Count;
                     if (ThreadRemoveRecipientsAbort)
                         return;
                     try
