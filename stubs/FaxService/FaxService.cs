@@ -23,6 +23,7 @@ namespace FaxService
         public string FileName;
         public byte[] FileData;
         public XElement User;
+        public string BaseUrl;
 
         public string this[string key]
         {
@@ -45,7 +46,7 @@ namespace FaxService
 
     public class Service
     {
-        static readonly string[] Public = { "Session/VerifyUser", "Session/VerifyFromIdentifier", "UserInfo/CreateUser", "Common/", "Error/", "xml/" };
+        static readonly string[] Public = { "Session/VerifyUser", "Session/VerifyFromIdentifier", "UserInfo/CreateUser", "Common/", "Error/", "xml/", "Shop" };
         readonly string _dataDir;
         readonly XElement _common;
         readonly XDocument _state;
@@ -104,6 +105,7 @@ namespace FaxService
             try
             {
                 Request request = Read(context.Request);
+                request.BaseUrl = "http://" + context.Request.Url.Authority + "/";
                 lock (_lock)
                 {
                     reply = Handle(route, request);
@@ -227,6 +229,9 @@ namespace FaxService
                 case "FaxHistory/ListTrash": return ListFaxes(r, "Trash", "trash");
                 case "FaxHistory/ListFaxNotes": return ListFaxNotes(r);
                 case "Shopping/AddCreditToSandboxUser": return AddCredit(r);
+                case "Shopping/GetShopLink": return Ok(new XElement("ShopLink", new XAttribute("url", r.BaseUrl + "Shop?type=" + Uri.EscapeDataString(r["type"]) + "&product=" + Uri.EscapeDataString(r["product"]))));
+                // billing is not rebuilt: the shop page sells nothing
+                case "Shop": return new Reply { ContentType = "text/html; charset=utf-8", Body = Encoding.UTF8.GetBytes("<html><body>The shop is not part of this stand-in; no credit can be bought here.</body></html>") };
             }
             return Fail("unknown_route", "Unknown route " + route);
         }
@@ -586,7 +591,7 @@ namespace FaxService
         Reply Send(Request r)
         {
             XElement job = Job(r.User);
-            if (job == null)
+            if (job == null || (string)job.Attribute("state") == "in_queue")
                 return Fail("no_fax", "There is no fax in progress.");
             if (!job.Elements("recipient").Any() || !job.Elements("file").Any())
                 return Fail("fax_incomplete", "A fax needs a recipient and a file.");
@@ -616,7 +621,6 @@ namespace FaxService
                         new XAttribute("file_uuid", (string)job.Element("file").Attribute("file_uuid"))));
             }
             job.SetAttributeValue("state", "in_queue");
-            job.Remove();
             return Ok();
         }
 

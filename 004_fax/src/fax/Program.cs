@@ -230,8 +230,7 @@ namespace fax
                 });
             }
 
-            // A handler is added on every call, so after N calls each event runs
-            // FaxCmd_OnAppendFax N times.
+            FaxCmd.OnAppendFax -= new AppendFax(FaxCmd_OnAppendFax);
             FaxCmd.OnAppendFax += new AppendFax(FaxCmd_OnAppendFax);
             faxCmd.EventsGenerate();
         }

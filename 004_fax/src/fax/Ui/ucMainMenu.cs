@@ -1,10 +1,15 @@
 using System;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
+using fax.Api;
+using fax.Classes;
+using fax.Classes.Fax;
 using fax.Classes.FaxCmd;
 using fax.Classes.Misc;
 using fax.Classes.User;
 using fax.Ui.MainMenuPanels;
+using WeltaLin;
 
 namespace fax.Ui
 {
@@ -30,6 +35,7 @@ namespace fax.Ui
             menu.Controls.Add(lblUser);
             menu.Controls.Add(lblCredit);
             lblUser.Text = user.Name;
+            AddButton("btnSendFax", "TXT_SEND_FAX", () => { FaxJob.StaticDispose(); if (FaxCmd.Current != null) FaxCmd.Current.Remove(); ShowPanel(new ucPanelRecipients(ucPanelRecipientsAction.LoadRecipients)); });
             AddButton("btnInbox", "BTN_INBOX", () => ShowPanel(new ucPanelListInboxFaxes()));
             AddButton("btnOutbox", "BTN_OUTBOX", () => ShowPanel(new ucPanelListOutboxFaxes()));
             AddButton("btnSent", "BTN_SENT", () => ShowPanel(new ucPanelListSentFaxes()));
@@ -37,10 +43,12 @@ namespace fax.Ui
             AddButton("btnSettings", "BTN_SETTINGS", () => settingsMenu.Visible = !settingsMenu.Visible);
             menu.Controls.Add(settingsMenu);
             AddButton("btnSettingsRecipients", "TXT_RECIPIENTS", () => ShowPanel(new ucPanelSettingsRecipients()), settingsMenu);
+            AddButton("btnBuyCredit", "BTN_BUY_CREDIT", BuyCredit);
             AddButton("btnSignOut", "TXT_SIGNOUT", SignOut);
             Controls.Add(content);
             Controls.Add(menu);
             Load += ucMainMenu_Load;
+            FaxCmd.OnUpdatePanel += FaxCmd_OnUpdatePanel;
         }
 
         void ucMainMenu_Load(object sender, EventArgs e)
@@ -59,6 +67,75 @@ namespace fax.Ui
                 }
                 StopLoadData();
             }) { IsBackground = true }.Start();
+
+            RecipientCmd[] recipients = IncomingRecipientsCmd;
+            FileCmd[] files = IncomingFilesCmd;
+            IncomingRecipientsCmd = null;
+            IncomingFilesCmd = null;
+            if (recipients == null && files == null && FaxCmd.Current != null)
+            {
+                recipients = FaxCmd.Current.Recipients == null ? null : FaxCmd.Current.Recipients.ToArray();
+                files = FaxCmd.Current.Files == null ? null : FaxCmd.Current.Files.ToArray();
+            }
+            if (recipients != null || files != null)
+                TakeFax(recipients, files);
+        }
+
+        /// <summary>
+        /// Puts the recipients and files handed in into the fax in progress, or a new one, and
+        /// opens its next step
+        /// </summary>
+        void TakeFax(RecipientCmd[] recipients, FileCmd[] files)
+        {
+            LoadData();
+            new Thread(() =>
+            {
+                string errors = "";
+                if (FaxJob.Current == null)
+                    errors = FaxJob.Create();
+                if (FaxJob.Current != null)
+                {
+                    foreach (RecipientCmd recipient in recipients ?? new RecipientCmd[0])
+                        errors += FaxJob.Current.AddRecipient(new FaxRecipient(recipient.Number, recipient.Name, enumRecipientType.cmd_line), VersionOS.Create());
+                    foreach (FileCmd file in files ?? new FileCmd[0])
+                    {
+                        try { FaxJob.Current.AddFile(Path.GetFileName(file.File), file.File, file.App, file.AppVersion); }
+                        catch (Exception ex) { errors += ex.Message; }
+                    }
+                }
+                StopLoadData();
+                try
+                {
+                    Invoke(new DelegateLoad(() =>
+                    {
+                        if (errors != "")
+                            AppUtility.DisplayError(errors);
+                        if (FaxJob.Current != null)
+                            ShowPanel(FaxJob.Current.Recipients.Count > 0 ? (ucBasePanel)new ucPanelSendFaxSelectedFiles() : new ucPanelRecipients(ucPanelRecipientsAction.LoadRecipients));
+                    }));
+                }
+                catch { }
+            }) { IsBackground = true }.Start();
+        }
+
+        void FaxCmd_OnUpdatePanel(string file, string app, string appVersion)
+        {
+            try { Invoke(new DelegateLoad(() => TakeFax(null, new[] { new FileCmd(file, app, appVersion) }))); } catch { }
+        }
+
+        /// <summary>
+        /// Opens the service's shop in the browser
+        /// </summary>
+        public static void BuyCredit()
+        {
+            new Thread(() =>
+            {
+                ApiResult link = ShoppingApi.GetShopLink("credit", "", false);
+                if (link == null || link.State != ApiResultState.Success)
+                    AppUtility.DisplayError(link == null ? LanguageConstStrings.Current["TXT_OPEN_BROWSER_FOR_BUY_CREDIT"] : link.ErrorMessage);
+                else
+                    BrowserProcess.Get(link["ShopLink", "url"], true).Start("");
+            }) { IsBackground = true }.Start();
         }
 
         private Button AddButton(string name, string key, Action click, FlowLayoutPanel parent = null)
@@ -74,8 +151,10 @@ namespace fax.Ui
         /// </summary>
         private void ShowPanel(ucBasePanel panel)
         {
-            if (CurrentPage != null)
-                CurrentPage.Dispose();
+            ucBasePanel old = CurrentPage;
+            CurrentPage = null;
+            if (old != null)
+                old.Dispose();
             panel.OnLoadData += type => LoadData(type);
             panel.OnStopLoadData += () => StopLoadData();
             panel.Disposed += Panel_Disposed;
@@ -84,10 +163,25 @@ namespace fax.Ui
             content.Controls.Add(panel);
         }
 
+        /// <summary>
+        /// Opens the step of sending a fax that the closed panel names
+        /// </summary>
         void Panel_Disposed(object sender, EventArgs e)
         {
-            if (CurrentPage == sender)
-                CurrentPage = null;
+            if (CurrentPage != sender)
+                return;
+            CurrentPage = null;
+            if (IsDisposed || Disposing)
+                return;
+            switch (((ucBasePanel)sender).UcReturn)
+            {
+                case UcPanelResult.SendFaxRecipients: ShowPanel(new ucPanelRecipients(ucPanelRecipientsAction.LoadRecipients)); break;
+                case UcPanelResult.SendFaxSelectedFiles: ShowPanel(new ucPanelSendFaxSelectedFiles()); break;
+                case UcPanelResult.SendFaxCoverPages: ShowPanel(new ucPanelSendFaxCoverPages()); break;
+                case UcPanelResult.SendFaxPreview: ShowPanel(new ucPanelSendFaxPreview()); break;
+                case UcPanelResult.SendFaxFinal: ShowPanel(new ucPanelSendFaxFinal()); break;
+                case UcPanelResult.SendFaxPostFinal: ShowPanel(new ucPanelSendFaxPostFinal()); break;
+            }
         }
 
         void SignOut()
@@ -107,15 +201,12 @@ namespace fax.Ui
         /// </summary>
         public void FaxCmd_OnAppendFax(RecipientCmd[] recipientsCmd, FileCmd[] filesCmd)
         {
-            Invoke(new DelegateLoad(() =>
-            {
-                IncomingRecipientsCmd = recipientsCmd;
-                IncomingFilesCmd = filesCmd;
-            }));
+            Invoke(new DelegateLoad(() => TakeFax(recipientsCmd, filesCmd)));
         }
 
         protected override void Dispose(bool disposing)
         {
+            FaxCmd.OnUpdatePanel -= FaxCmd_OnUpdatePanel;
             if (disposing && CurrentPage != null)
                 CurrentPage.Dispose();
             base.Dispose(disposing);

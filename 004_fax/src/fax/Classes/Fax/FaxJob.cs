@@ -100,6 +100,7 @@ namespace fax.Classes.Fax
         public string CoverID { get; set; }
         public Type TypeCurrentPage { get; set; }
         public string Error { get; private set; }
+        public FaxJobState State { get { return _state; } }
         public event FaxJobFailedAddingRecipients FailedAddingRecipients;
 
         private FaxJob(ApiResponse resp)
