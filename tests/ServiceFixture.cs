@@ -22,6 +22,8 @@ namespace DorroLor.Tests
         public ServiceFixture()
         {
             Environment.SetEnvironmentVariable("TMP", Path.GetTempPath());
+            // strings cached by an earlier run of the program would hide the program's own
+            System.IO.File.Delete(fax.Ui.frmContainer.PathDir + "\\en.xml");
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;

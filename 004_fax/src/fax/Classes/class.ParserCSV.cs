@@ -181,11 +181,9 @@ namespace fax.Classes
                 case "UTF-16LE":
                     return 1200; //unicode little-endian
                 case "UTF-16BE":
-                    // Both UTF-16 orders map to 1200 (little-endian), and both UTF-32 orders to
-                    // 12000, so big-endian files lacking a BOM decode wrongly.
-                    return 1200; // unicode big-endian
+                    return 1201; // unicode big-endian
                 case "UTF-32BE":
-                    return 12000; //unicode big-endian
+                    return 12001; //unicode big-endian
                 case "UTF-32LE":
                     return 12000; // unicode little-endian
                 case "gb18030":

@@ -43,6 +43,7 @@ namespace fax.Ui
             AddButton("btnSettings", "BTN_SETTINGS", () => settingsMenu.Visible = !settingsMenu.Visible);
             menu.Controls.Add(settingsMenu);
             AddButton("btnSettingsRecipients", "TXT_RECIPIENTS", () => ShowPanel(new ucPanelSettingsRecipients()), settingsMenu);
+            AddButton("btnSettingsImport", "TITLE_IMPORT_CONTACTS", () => ShowPanel(new ucPanelSettingsImportContacts()), settingsMenu);
             AddButton("btnBuyCredit", "BTN_BUY_CREDIT", BuyCredit);
             AddButton("btnSignOut", "TXT_SIGNOUT", SignOut);
             Controls.Add(content);

@@ -231,10 +231,11 @@ namespace fax.Classes.Contacts
                 }
                 return result;
             }
-            // New contacts get an empty Uuid and are kept only in the local list.
-            var contact = new Contact("", faxNumber, name);
+            // A new contact is saved on the service; a number it refuses gives null.
             ContactsAcessDownload.Release();
-            ListSavedContacts.Add(contact);
+            var contact = Contact.Add(faxNumber, name);
+            if (contact != null)
+                ListSavedContacts.Add(contact);
             return contact;
         }
 
