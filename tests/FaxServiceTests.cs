@@ -40,7 +40,7 @@ namespace DorroLor.Tests
         [Fact]
         public void StringsAreListedByTheirIds()
         {
-            ApiResult res = CommonApi.ListStrings(new CallParamArray { "BTN_SIGN_UP", "NO_SUCH_KEY" }, "de-DE", false);
+            ApiResult res = CommonApi.ListStrings(new CallParamArray { "BTN_SIGN_UP", "NO_SUCH_KEY" }, "fr-FR", false);
             ApiResponse only = Assert.Single(res.GetList("Strings").Cast<ApiResponse>());
             Assert.Equal("Sign up", only.Get("content", ""));
         }

@@ -43,6 +43,8 @@ namespace fax.Ui
             AddButton("btnSettings", "BTN_SETTINGS", () => settingsMenu.Visible = !settingsMenu.Visible);
             menu.Controls.Add(settingsMenu);
             AddButton("btnSettingsRecipients", "TXT_RECIPIENTS", () => ShowPanel(new ucPanelSettingsRecipients()), settingsMenu);
+            AddButton("btnSettingsLocalization", "BTN_LOCALIZATION", () => ShowPanel(new ucPanelSettingsLocalization()), settingsMenu);
+            AddButton("btnSettingsNotifications", "BTN_NOTIFICATIONS", () => ShowPanel(new ucPanelSettingsNotifications()), settingsMenu);
             AddButton("btnSettingsImport", "TITLE_IMPORT_CONTACTS", () => ShowPanel(new ucPanelSettingsImportContacts()), settingsMenu);
             AddButton("btnBuyCredit", "BTN_BUY_CREDIT", BuyCredit);
             AddButton("btnSignOut", "TXT_SIGNOUT", SignOut);
@@ -165,7 +167,8 @@ namespace fax.Ui
         }
 
         /// <summary>
-        /// Opens the step of sending a fax that the closed panel names
+        /// Opens the step of sending a fax that the closed panel names; a saved setting reloads
+        /// the profile
         /// </summary>
         void Panel_Disposed(object sender, EventArgs e)
         {
@@ -182,6 +185,7 @@ namespace fax.Ui
                 case UcPanelResult.SendFaxPreview: ShowPanel(new ucPanelSendFaxPreview()); break;
                 case UcPanelResult.SendFaxFinal: ShowPanel(new ucPanelSendFaxFinal()); break;
                 case UcPanelResult.SendFaxPostFinal: ShowPanel(new ucPanelSendFaxPostFinal()); break;
+                case UcPanelResult.Update: Close(UcResult.Update); break;
             }
         }
 

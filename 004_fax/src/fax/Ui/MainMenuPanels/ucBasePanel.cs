@@ -125,6 +125,26 @@ namespace fax.Ui.MainMenuPanels
         {
             if (_onStopLoadData != null) { _onStopLoadData(); }
         }
+
+        /// <summary>
+        /// Runs the work on a thread while loading shows, then what it gives back on the UI
+        /// thread; an exception's message goes to failed instead
+        /// </summary>
+        protected void RunThread(Func<Action> work, Action<string> failed)
+        {
+            LoadData();
+            Thread thread = new Thread(() =>
+            {
+                Action done;
+                try { done = work(); }
+                catch (ThreadAbortException) { return; }
+                catch (Exception ex) { string error = ex.Message; done = () => failed(error); }
+                StopLoadData();
+                try { Invoke(new DelegateLoad(() => done())); } catch { }
+            }) { IsBackground = true };
+            lock (LstThreads) { LstThreads.Add(thread); }
+            thread.Start();
+        }
         #endregion
 
         #region properties

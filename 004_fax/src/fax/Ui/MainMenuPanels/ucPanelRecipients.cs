@@ -97,7 +97,7 @@ namespace fax.Ui.MainMenuPanels
                 Contacts.Current.SaveContacts();
                 ShowContacts();
             }) { IsBackground = true };
-            lock (LstThreads) { LstThreads.Add(ThreadLoad); }
+            // not aborted with the panel: an abort inside Contacts would keep its lock taken
             ThreadLoad.Start();
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 using fax.Api;
 using fax.Classes.Fax;
@@ -62,27 +61,13 @@ namespace fax.Ui.MainMenuPanels
         /// </summary>
         protected void Work(Func<string> work, Action done, Action failed = null)
         {
-            LoadData();
-            Thread thread = new Thread(() =>
+            Action<string> show = error =>
             {
-                string error;
-                try { error = work(); }
-                catch (ThreadAbortException) { return; }
-                catch (Exception ex) { error = ex.Message; }
-                StopLoadData();
-                try
-                {
-                    Invoke(new DelegateLoad(() =>
-                    {
-                        lblError.Text = error;
-                        if (error == "") done();
-                        else if (failed != null) failed();
-                    }));
-                }
-                catch { }
-            }) { IsBackground = true };
-            lock (LstThreads) { LstThreads.Add(thread); }
-            thread.Start();
+                lblError.Text = error;
+                if (error == "") done();
+                else if (failed != null) failed();
+            };
+            RunThread(() => { string error = work(); return () => show(error); }, show);
         }
 
         /// <summary>
