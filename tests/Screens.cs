@@ -29,6 +29,20 @@ namespace DorroLor.Tests
             ((Button)screen.Controls.Find(name, true)[0]).PerformClick();
         }
 
+        /// <summary>Raises a control's event as the user's action would, e.g. OnClick.</summary>
+        public static void Raise(Control control, string method, EventArgs args = null)
+        {
+            args = args ?? EventArgs.Empty;
+            control.GetType().GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new[] { args.GetType() }, null).Invoke(control, new object[] { args });
+        }
+
+        /// <summary>Presses and clicks a control that is not a button.</summary>
+        public static void Press(Control control)
+        {
+            Raise(control, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+            Raise(control, "OnClick");
+        }
+
         public static T Find<T>(Control screen, string name) where T : Control
         {
             return (T)screen.Controls.Find(name, true)[0];
@@ -39,10 +53,10 @@ namespace DorroLor.Tests
             return screen.Controls.Find("lblError", true)[0].Text;
         }
 
-        /// <summary>Pumps the window's messages until the condition holds or ten seconds pass.</summary>
-        public static void WaitFor(Func<bool> until)
+        /// <summary>Pumps the window's messages until the condition holds or the seconds pass.</summary>
+        public static void WaitFor(Func<bool> until, int seconds = 10)
         {
-            DateTime end = DateTime.Now.AddSeconds(10);
+            DateTime end = DateTime.Now.AddSeconds(seconds);
             while (!until() && DateTime.Now < end)
             {
                 Application.DoEvents();

@@ -228,6 +228,12 @@ namespace FaxService
                 case "FaxHistory/ListSentFaxes": return ListFaxes(r, "SentFaxes", "sent");
                 case "FaxHistory/ListTrash": return ListFaxes(r, "Trash", "trash");
                 case "FaxHistory/ListFaxNotes": return ListFaxNotes(r);
+                case "OnlineStorage/ListProviders": return ListProviders(r);
+                case "OnlineStorage/Authorize": return Authorize(r);
+                case "OnlineStorage/Authenticate": return Authenticate(r);
+                case "OnlineStorage/DropAuthentication": Storage(r).SetAttributeValue("authenticated", "0"); return Ok();
+                case "OnlineStorage/ListFolderContents": return ListFolderContents(r);
+                case "FaxJob/AddFileFromOnlineStorage": return AddFileFromOnlineStorage(r);
                 case "Shopping/AddCreditToSandboxUser": return AddCredit(r);
                 case "Shopping/GetShopLink": return Ok(new XElement("ShopLink", new XAttribute("url", r.BaseUrl + "Shop?type=" + Uri.EscapeDataString(r["type"]) + "&product=" + Uri.EscapeDataString(r["product"]))));
                 // billing is not rebuilt: the shop page sells nothing
@@ -631,6 +637,68 @@ namespace FaxService
                 return Fail("no_fax", "There is no such fax in progress.");
             job.Remove();
             return Ok();
+        }
+        #endregion
+
+        #region online storage
+        // The storage providers are outside services: each user holds a copy of the providers,
+        // folders and files of common.xml, and their sign-in is not rebuilt.
+        IEnumerable<XElement> Storages(XElement user)
+        {
+            if (!user.Elements("storage").Any())
+                user.Add(_common.Element("storages").Elements().Select(e => new XElement(e)));
+            return user.Elements("storage");
+        }
+
+        XElement Storage(Request r)
+        {
+            return Storages(r.User).First(s => (string)s.Attribute("provider") == r["provider"]);
+        }
+
+        Reply ListProviders(Request r)
+        {
+            return Ok(new XElement("Providers", Storages(r.User).Select(s => new XElement("provider", new XAttribute("name", (string)s.Attribute("provider")),
+                new XAttribute("title_override", (string)s.Attribute("title")), s.Attribute("authenticated"), s.Attribute("auth_type"),
+                new XAttribute("auth_url", r.BaseUrl + "OnlineStorage/Authorize?provider=" + (string)s.Attribute("provider") + "&user_token=" + r["user_token"])))));
+        }
+
+        /// <summary>The provider's sign-in page: a visit authorizes the service for the user.</summary>
+        Reply Authorize(Request r)
+        {
+            Storage(r).SetAttributeValue("authenticated", "1");
+            return new Reply { ContentType = "text/html; charset=utf-8", Body = Encoding.UTF8.GetBytes("<html><body>Authorized. You can close this window.</body></html>") };
+        }
+
+        Reply Authenticate(Request r)
+        {
+            XElement storage = Storage(r);
+            if ((string)storage.Attribute("username") != r["username"] || (string)storage.Attribute("password") != r["password"])
+                return Fail("authentication_failed", "Wrong user name or password.");
+            storage.SetAttributeValue("authenticated", "1");
+            return Ok();
+        }
+
+        Reply ListFolderContents(Request r)
+        {
+            XElement storage = Storage(r);
+            if ((string)storage.Attribute("authenticated") != "1")
+                return Fail("not_authenticated", "Please authorize access to your storage.");
+            XElement folder = r["folder"] == "" ? storage : storage.Descendants("folder").FirstOrDefault(f => (string)f.Attribute("uuid") == r["folder"]);
+            if (folder == null)
+                return Fail("folder_not_found", "No such folder.");
+            return Ok(new XElement("FolderContents", folder.Elements().Select(e => new XElement("entry", new XAttribute("type", e.Name.LocalName), e.Attribute("uuid"), e.Attribute("name")))));
+        }
+
+        Reply AddFileFromOnlineStorage(Request r)
+        {
+            XElement storage = Storage(r);
+            XElement stored = storage.Descendants("file").FirstOrDefault(f => (string)f.Attribute("uuid") == r["uuid"]);
+            if ((string)storage.Attribute("authenticated") != "1" || stored == null)
+                return Fail("file_not_found", "No such file in the storage.");
+            r.FileData = File.ReadAllBytes(Path.Combine(_dataDir, "files", (string)stored.Attribute("data")));
+            r.Fields["filename"] = (string)stored.Attribute("name");
+            r.Fields["origin"] = r["provider"];
+            return AddFile(r);
         }
         #endregion
 

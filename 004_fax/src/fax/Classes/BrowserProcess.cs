@@ -112,7 +112,8 @@ namespace fax.Classes
                     End();
                     break;
                 }
-                if (proc == null)
+                // Mono still finds a child that has exited, and says so in HasExited
+                if (proc == null || proc.HasExited)
                 {
                     End();
                     break;

@@ -181,6 +181,7 @@ namespace fax.Ui
             {
                 case UcPanelResult.SendFaxRecipients: ShowPanel(new ucPanelRecipients(ucPanelRecipientsAction.LoadRecipients)); break;
                 case UcPanelResult.SendFaxSelectedFiles: ShowPanel(new ucPanelSendFaxSelectedFiles()); break;
+                case UcPanelResult.SendFaxSelectedOnlineFiles: ShowPanel(new ucPanelSendFaxSelectedOnlineFiles()); break;
                 case UcPanelResult.SendFaxCoverPages: ShowPanel(new ucPanelSendFaxCoverPages()); break;
                 case UcPanelResult.SendFaxPreview: ShowPanel(new ucPanelSendFaxPreview()); break;
                 case UcPanelResult.SendFaxFinal: ShowPanel(new ucPanelSendFaxFinal()); break;

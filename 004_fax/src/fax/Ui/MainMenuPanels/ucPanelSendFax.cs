@@ -5,10 +5,12 @@ using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using fax.Api;
+using fax.Classes;
 using fax.Classes.Fax;
 using fax.Classes.FaxCmd;
 using fax.Classes.Misc;
 using fax.Classes.User;
+using fax.Ui.Controls;
 using WeltaLin;
 
 namespace fax.Ui.MainMenuPanels
@@ -94,6 +96,7 @@ namespace fax.Ui.MainMenuPanels
             body.Controls.Add(lstFiles);
             AddButton(body, "btnAddFiles", "BTN_ADD_FILES", AddFiles);
             AddButton(body, "btnRemoveFile", "TXT_REMOVE", RemoveFile);
+            AddButton(body, "btnOnlineStorage", "BTN_ONLINE_STORAGE", () => Go(UcPanelResult.SendFaxSelectedOnlineFiles));
             ShowFiles();
         }
 
@@ -129,6 +132,152 @@ namespace fax.Ui.MainMenuPanels
         {
             if (FaxJob.Current.Files.Count > 0)
                 base.Next();
+        }
+    }
+
+    /// <summary>
+    /// Files from the user's online storage: its providers, then a provider's folders and files;
+    /// the chosen file is added to the fax
+    /// </summary>
+    public class ucPanelSendFaxSelectedOnlineFiles : ucPanelSendFaxStep
+    {
+        private FlowLayoutPanel providers = new FlowLayoutPanel { Name = "providers", AutoSize = true };
+        private Label lblInfo = new Label { Name = "lblInfo", AutoSize = true, MaximumSize = new Size(500, 0) };
+        private FlowLayoutPanel login = new FlowLayoutPanel { Name = "login", AutoSize = true, Visible = false };
+        private TextBox txtStorageUser = new TextBox { Name = "txtStorageUser", Width = 150 };
+        private TextBox txtStoragePassword = new TextBox { Name = "txtStoragePassword", Width = 150, UseSystemPasswordChar = true };
+        private ListView lvFiles = new ListView { Name = "lvFiles", View = View.SmallIcon, Width = 400, Height = 200, MultiSelect = false, SmallImageList = new ImageList() };
+        private string provider;
+
+        public ucPanelSendFaxSelectedOnlineFiles() : base(UcPanelResult.SendFaxSelectedFiles, UcPanelResult.SendFaxSelectedFiles)
+        {
+            btnNext.Text = LanguageConstStrings.Current["BTN_ADD"];
+            body.Controls.Add(new Label { Text = LanguageConstStrings.Current["TXT_SELECT_ONLINE_STORAGE_CAPTION"], AutoSize = true });
+            body.Controls.Add(providers);
+            body.Controls.Add(lblInfo);
+            login.Controls.Add(txtStorageUser);
+            login.Controls.Add(txtStoragePassword);
+            AddButton(login, "btnAuthorize", "BTN_AUTHORIZE", Authenticate);
+            body.Controls.Add(login);
+            body.Controls.Add(lvFiles);
+            lvFiles.ItemActivate += (o, e) =>
+            {
+                Classes.Fax.File entry = (Classes.Fax.File)lvFiles.SelectedItems[0].Tag;
+                if (entry.Type == Classes.Fax.File.FileType.FILE)
+                    Next();
+                else
+                    ListFolder(entry.FileUuid);
+            };
+            Load += (o, e) => ListProviders(null);
+        }
+
+        /// <summary>
+        /// Shows the providers, and opens the one named
+        /// </summary>
+        void ListProviders(string open)
+        {
+            Dictionary<Provider, ApiResponse> list = new Dictionary<Provider, ApiResponse>();
+            Work(() =>
+            {
+                ApiResult result = OnlineStorageApi.ListProviders();
+                if (result == null || result.State != ApiResultState.Success)
+                    return result == null ? LanguageConstStrings.Current["TXT_ERROR_LISTSTORAGES_INCORRECT_RESPONCE"] : result.ErrorMessage;
+                foreach (ApiResponse item in result.GetList("Providers"))
+                    list.Add(new Provider(item), item);
+                return "";
+            }, () =>
+            {
+                providers.Controls.Clear();
+                foreach (KeyValuePair<Provider, ApiResponse> item in list)
+                {
+                    OnlineStoreButton button = new OnlineStoreButton { Name = "btn" + item.Key.Name, Text = item.Key.Title, Image = item.Key.ImageFile, Size = new Size(120, 70) };
+                    // asked afresh, as its authorization may have been dropped since
+                    button.Click += (o, e) => ListProviders(item.Key.Name);
+                    providers.Controls.Add(button);
+                    if (item.Key.Name == open)
+                        Open(item.Key, item.Value);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Lists an authorized provider; else asks for its authorization, in the browser or with
+        /// a user name and password
+        /// </summary>
+        void Open(Provider storage, ApiResponse settings)
+        {
+            provider = storage.Name;
+            lvFiles.Items.Clear();
+            login.Visible = false;
+            if (storage.Authenticated)
+            {
+                ListFolder("");
+                return;
+            }
+            lblInfo.Text = LanguageConstStrings.Current["TXT_ONLINESTORAFE_BEFORE_AUTORIZATION"];
+            if (settings.Get("auth_type", "") == "password")
+            {
+                login.Visible = true;
+                return;
+            }
+            BrowserProcess browser = BrowserProcess.Get(settings.Get("auth_url", ""), true);
+            browser.OnStopping += () =>
+            {
+                try
+                {
+                    Invoke(new DelegateLoad(() =>
+                    {
+                        BrowserClosed(CallForEditData.OnlineStorageAuthorization);
+                        ListProviders(storage.Name);
+                    }));
+                }
+                catch { }
+            };
+            browser.Start("");
+        }
+
+        void Authenticate()
+        {
+            string user = txtStorageUser.Text, password = txtStoragePassword.Text;
+            Work(() =>
+            {
+                ApiResult result = OnlineStorageApi.Authenticate(provider, user, password);
+                return result == null ? LanguageConstStrings.Current["TXT_ERROR_LISTSTORAGES_INCORRECT_RESPONCE"] : result.State == ApiResultState.Success ? "" : result.ErrorMessage;
+            }, () => ListProviders(provider));
+        }
+
+        void ListFolder(string folder)
+        {
+            List<Classes.Fax.File> entries = new List<Classes.Fax.File>();
+            Work(() =>
+            {
+                ApiResult result = OnlineStorageApi.ListFolderContents(provider, folder, false);
+                if (result == null || result.State != ApiResultState.Success)
+                    return result == null ? LanguageConstStrings.Current["TXT_ERROR_LISTSTORAGES_INCORRECT_RESPONCE"] : result.ErrorMessage;
+                if (folder != "")
+                    entries.Add(new Classes.Fax.File(new Dictionary<string, string> { { "name", ".." } }, Classes.Fax.File.FileType.HOME));
+                foreach (ApiResponse entry in result.GetList("FolderContents"))
+                    entries.Add(new Classes.Fax.File(new Dictionary<string, string> { { "name", entry.Get("name", "") }, { "uuid", entry.Get("uuid", "") } },
+                        entry.Get("type", "") == "folder" ? Classes.Fax.File.FileType.FOLDER : Classes.Fax.File.FileType.FILE));
+                return "";
+            }, () =>
+            {
+                lblInfo.Text = "";
+                lvFiles.Items.Clear();
+                lvFiles.SmallImageList.Images.Clear();
+                foreach (Classes.Fax.File entry in entries)
+                {
+                    lvFiles.SmallImageList.Images.Add(entry.IconFile);
+                    lvFiles.Items.Add(new ListViewItem(entry.Name, lvFiles.SmallImageList.Images.Count - 1) { Tag = entry });
+                }
+            });
+        }
+
+        protected override void Next()
+        {
+            Classes.Fax.File entry = lvFiles.SelectedItems.Count == 0 ? null : (Classes.Fax.File)lvFiles.SelectedItems[0].Tag;
+            if (entry != null && entry.Type == Classes.Fax.File.FileType.FILE)
+                Work(() => { FaxJob.Current.AddFileFromOnlineStorage(provider, entry.FileUuid); return ""; }, base.Next);
         }
     }
 
