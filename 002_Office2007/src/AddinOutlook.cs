@@ -31,6 +31,17 @@ namespace Office2007
         private FileHandler _fileHandler;
         private Dialog _waitingDialog;
 
+        public AddinOutlook(object outlookApp) : base(outlookApp)
+        {
+            OutlookVersion = new Version(GetProperty<string>(app, "Version"));
+            _fileHandler = new FileHandler();
+            _inspectors = GetProperty<Inspectors>(app, "Inspectors");
+            _scanner = new AddressbookScanner(GetDefaultFolder(OlDefaultFolders.olFolderContacts));
+            _scanner.RecipientFound += (name, company, faxNumber, contact) => RecipientManager.GetInstance().AddRecipientToList(contact);
+            InitWaitingDialog();
+            ThreadPool.QueueUserWorkItem(ExecuteApiCalls);
+        }
+
         private void ExecuteApiCalls(object state)
         {
             if (string.IsNullOrEmpty(Thread.CurrentThread.Name))

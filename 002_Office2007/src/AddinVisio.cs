@@ -32,7 +32,7 @@ namespace Office2007
                 if (path == null || path == "")
                     return;
 
-                OfficeIntegrations.Common.ExecuteFile(path + "\\fax.exe", "file=" + paramFileName);
+                OfficeIntegrations.Common.ExecuteFile(System.IO.Path.Combine(path, "fax.exe"), "file=\"" + paramFileName + "\"");
             }
             catch (Exception)
             {

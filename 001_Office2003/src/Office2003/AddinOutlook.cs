@@ -7,10 +7,10 @@ using System.Windows.Forms;
 using AddinUtils;
 using Microsoft.Office.Interop.Outlook;
 using OfficeIntegrations;
-using Office2003.OutlookDialogs.Helper;
+using Office2007.OutlookDialogs.Helper;
 using Attachment = Microsoft.Office.Interop.Outlook.Attachment;
-using Office2003.OutlookDialogs.DialogControls;
-using Office2003.OutlookDialogs.Dialogs;
+using Office2007.OutlookDialogs.DialogControls;
+using Office2007.OutlookDialogs.Dialogs;
 
 namespace Office2003
 {  
@@ -25,6 +25,17 @@ namespace Office2003
         private FileHandler _fileHandler;
         private List<object> _currentSelection;
         private Dialog _dialog;
+
+        public AddinOutlook(object outlookApp) : base(outlookApp)
+        {
+            OutlookVersion = new Version(GetProperty<string>(app, "Version"));
+            _fileHandler = new FileHandler();
+            _inspectors = GetProperty<Inspectors>(app, "Inspectors");
+            _scanner = new AddressbookScanner(GetDefaultFolder(OlDefaultFolders.olFolderContacts));
+            _scanner.RecipientFound += (name, company, faxNumber, contact) => RecipientManager.GetInstance().AddRecipientToList(contact);
+            InitWaitingDialog();
+            ThreadPool.QueueUserWorkItem(ExecuteApiCalls);
+        }
 
         public static Version OutlookVersion { get; private set; }
 

@@ -94,7 +94,7 @@ namespace OfficeIntegrations
             return InvokeMember<T>(target, propertyName, BindingFlags.GetProperty);
         }
 
-        protected T InvokeMethod<T>(object target, string method, object[] args = null)
+        protected T InvokeMethod<T>(object target, string method, params object[] args)
         {
             return InvokeMember<T>(target, method, BindingFlags.InvokeMethod, args);
         }

@@ -83,7 +83,7 @@ namespace OfficeIntegrations
         }
 
         [SecurityPermission(SecurityAction.LinkDemand)]
-        public static void ExecuteFile(string filename, string[] args)
+        public static void ExecuteFile(string filename, params string[] args)
         {
             try
             {

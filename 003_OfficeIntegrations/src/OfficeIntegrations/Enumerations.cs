@@ -14,6 +14,6 @@ namespace OfficeIntegrations
         /// <summary>
         /// Returned when no supported Office version was detected.
         /// </summary>
-        notFound
+        undefined
     }
 }

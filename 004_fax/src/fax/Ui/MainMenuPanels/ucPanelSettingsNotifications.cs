@@ -33,11 +33,11 @@ namespace fax.Ui.MainMenuPanels
             Load += (o, e) => Run(() =>
             {
                 DorroLorUser.CurrentUser.LoadNotificationSettings();
-                return Show;
+                return ShowSettings;
             });
         }
 
-        void Show()
+        void ShowSettings()
         {
             DorroLorUser user = DorroLorUser.CurrentUser;
             body.Controls.Add(new Label { Text = LanguageConstStrings.Current["TITLE_NOTIFICATIONS"], AutoSize = true, Font = new Font(Font, FontStyle.Bold) });

@@ -1,0 +1,54 @@
+// Example: does the Office host's part for the add-in, as Office and Add-in Express would.
+// It records where fax.exe is installed, opens FILE in the stand-in host application, loads
+// AddinModule with the host's name and version, and clicks "Send Fax".
+// Usage: OfficeHost.exe HOST VERSION FILE
+//   HOST: Word, Excel, PowerPoint, Visio or Project (or any other name: not Office)
+//   VERSION: 11.0 (2003), 12.0 (2007), 14.0 (2010) or 15.0 (2013)
+using System;
+using System.IO;
+using System.Linq;
+using AddinExpress.MSO;
+using Microsoft.Office.Interop;
+using Microsoft.Win32;
+using OfficeIntegrations;
+
+static class Program
+{
+    [STAThread]
+    static void Main(string[] args)
+    {
+        // Office runs with Windows' environment, where APPDATA is always set
+        Environment.SetEnvironmentVariable("APPDATA", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
+        string faxDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../004_fax/bin/Debug/net48"));
+        Registry.CurrentUser.CreateSubKey(@"Software\EvleBex\Fax").SetValue("InstallDirClient", faxDir);
+
+        AddinModule module = new AddinModule { HostName = args[0], HostVersion = args[1], HostApplication = Host(args[0], args[1], args[2]) };
+        module.RaiseAddinInitialize();
+        module.GetContainer().Components.OfType<ADXCommandBarButton>().First().PerformClick();
+    }
+
+    /// <summary>The host application holding the file as its document.</summary>
+    static object Host(string name, string version, string file)
+    {
+        OfficeApplication application;
+        switch (name)
+        {
+            case "Word": application = new Microsoft.Office.Interop.Word.Application(); application.Document = new Microsoft.Office.Interop.Word.Document(file); break;
+            case "Excel":
+                Microsoft.Office.Interop.Excel.Application excel = new Microsoft.Office.Interop.Excel.Application();
+                excel.Document = new Microsoft.Office.Interop.Excel.Workbook(excel, file);
+                application = excel;
+                break;
+            case "PowerPoint": application = new Microsoft.Office.Interop.PowerPoint.Application(); application.Document = new Microsoft.Office.Interop.PowerPoint.Presentation(file); break;
+            case "Visio":
+                Microsoft.Office.Interop.Visio.Application visio = new Microsoft.Office.Interop.Visio.Application();
+                visio.Document = new Microsoft.Office.Interop.Visio.Document(visio, file);
+                application = visio;
+                break;
+            case "Project": application = new Microsoft.Office.Interop.MSProject.Application(); application.Document = new OfficeDocument(file); break;
+            default: application = new OfficeApplication { Name = name, Document = new OfficeDocument(file) }; break;
+        }
+        application.Version = version;
+        return application;
+    }
+}
