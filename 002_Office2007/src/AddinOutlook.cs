@@ -317,8 +317,8 @@ namespace Office2007
         }
 
         /// <summary>
-        /// Builds one argument: recipient="n1;n2", with sanitized fax numbers joined by semicolons;
-        /// contacts without a number are skipped.
+        /// Builds one recipient="n";"name" argument per contact, as for a single contact; contacts
+        /// without a number are skipped.
         /// </summary>
         private string HandleSelectedContacts(List<object> selectedContacts)
         {
@@ -346,18 +346,10 @@ namespace Office2007
                 string fax = OutlookAddinHelper.SanitizeFaxNumber(OutlookAddinHelper.GetFaxNumber(item));
                 if (!string.IsNullOrEmpty(fax))
                 {
-                    if (string.IsNullOrEmpty(cmdArg))
-                        cmdArg = cmdArg + "recipient=\"" + fax;
-                    else
-                        cmdArg = cmdArg + ";" + fax;
+                    cmdArg += "recipient=\"" + fax + "\";\"" + OutlookAddinHelper.EscapeQuotedArgumentPart(OutlookAddinHelper.GetDisplayName(item)) + "\" ";
                     LogFile.Log(fax,true);
                 }
             });
-
-            // The closing quote is added only if at least one number opened the argument;
-            // otherwise the result is "".
-            if (!string.IsNullOrEmpty(cmdArg))
-                cmdArg += "\"";
 
             LogFile.Log(cmdArg,true);
 

@@ -345,8 +345,8 @@ namespace Office2003
             }
         }
         /// <summary>
-        /// Builds one recipient argument, e.g. two contacts give recipient="123;456" (numbers
-        /// joined by semicolons, quote closed at the end).
+        /// Builds one recipient argument per contact, as for a single contact, e.g.
+        /// recipient="123";"Ann" recipient="456";"Bob".
         /// </summary>
         private string HandleSelectedContacts(List<object> selectedContacts)
         {
@@ -375,23 +375,10 @@ namespace Office2003
                 var phonenumber = OutlookAddinHelper.SanitizeFaxNumber(OutlookAddinHelper.GetFaxNumber(contact));
                 if (!String.IsNullOrEmpty(phonenumber))
                 {
-                    if (string.IsNullOrEmpty(cmdArg)) 
-                    {
-                        cmdArg += "recipient=\"" + phonenumber;
-                    }
-                    else
-                    {
-                        cmdArg += ";" + phonenumber;
-                    }
+                    cmdArg += "recipient=\"" + phonenumber + "\";\"" + OutlookAddinHelper.EscapeQuotedArgumentPart(OutlookAddinHelper.GetDisplayName(contact)) + "\" ";
                     LogFile.Log(phonenumber,true);
                 }
                 
-            }
-            // The closing quote is added only if at least one number was written; otherwise the
-            // result stays empty.
-            if (!String.IsNullOrEmpty(cmdArg))
-            {
-                cmdArg += "\"";
             }
             LogFile.Log(cmdArg,true);
             return cmdArg;

@@ -28,6 +28,7 @@ namespace Office2007.OutlookDialogs.DialogControls
             };
             body.Controls.Add(btnCancel);
             Controls.Add(body);
+            Size = new Size(340, 170);
             SetDefaultText();
         }
 

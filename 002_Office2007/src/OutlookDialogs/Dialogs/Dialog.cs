@@ -32,7 +32,6 @@ namespace Office2007.OutlookDialogs.Dialogs
         public Dialog()
         {
             Text = ConstStrings.TXT_TITLE;
-            ClientSize = new Size(560, 420);
             StartPosition = FormStartPosition.CenterScreen;
             FormClosed += (o, e) => selectRecipientsDialogShown = selectAttachmentsDialogShown = false;
         }
@@ -41,8 +40,9 @@ namespace Office2007.OutlookDialogs.Dialogs
         {
             if (CurrentControl != null)
                 Controls.Remove(CurrentControl);
-            control.Dock = DockStyle.Fill;
             Controls.Add(control);
+            ClientSize = control.Size;
+            control.Dock = DockStyle.Fill;
             CurrentControl = control;
         }
 
@@ -66,6 +66,8 @@ namespace Office2007.OutlookDialogs.Dialogs
         public void InitSelectRecipientsControl()
         {
             recipients = new SelectRecipientsControl();
+            // its handle lets the contacts read on a pool thread come back to this thread
+            IntPtr handle = recipients.Handle;
             recipients.onSend += () =>
             {
                 if (OnSubmit != null)

@@ -334,7 +334,7 @@ namespace Office2007.OutlookDialogs.Helper {
         /// </summary>
         private static Regex _numberSanitizer = new Regex("[^0-9+]");
 
-        private static string EscapeQuotedArgumentPart(string value) {
+        internal static string EscapeQuotedArgumentPart(string value) {
             if (String.IsNullOrEmpty(value))
                 return "";
 

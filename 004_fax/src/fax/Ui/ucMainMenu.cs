@@ -35,7 +35,7 @@ namespace fax.Ui
             menu.Controls.Add(lblUser);
             menu.Controls.Add(lblCredit);
             lblUser.Text = user.Name;
-            AddButton("btnSendFax", "TXT_SEND_FAX", () => { FaxJob.StaticDispose(); if (FaxCmd.Current != null) FaxCmd.Current.Remove(); ShowPanel(new ucPanelRecipients(ucPanelRecipientsAction.LoadRecipients)); });
+            AddButton("btnSendFax", "TXT_SEND_FAX", () => { FaxJob.StaticDispose(); if (!TakeFaxCmd()) ShowPanel(new ucPanelRecipients(ucPanelRecipientsAction.LoadRecipients)); });
             AddButton("btnInbox", "BTN_INBOX", () => ShowPanel(new ucPanelListInboxFaxes()));
             AddButton("btnOutbox", "BTN_OUTBOX", () => ShowPanel(new ucPanelListOutboxFaxes()));
             AddButton("btnSent", "BTN_SENT", () => ShowPanel(new ucPanelListSentFaxes()));
@@ -71,6 +71,14 @@ namespace fax.Ui
                 StopLoadData();
             }) { IsBackground = true }.Start();
 
+            TakeFaxCmd();
+        }
+
+        /// <summary>
+        /// Takes what was handed in and not yet sent into a fax; false when there is nothing
+        /// </summary>
+        bool TakeFaxCmd()
+        {
             RecipientCmd[] recipients = IncomingRecipientsCmd;
             FileCmd[] files = IncomingFilesCmd;
             IncomingRecipientsCmd = null;
@@ -80,8 +88,10 @@ namespace fax.Ui
                 recipients = FaxCmd.Current.Recipients == null ? null : FaxCmd.Current.Recipients.ToArray();
                 files = FaxCmd.Current.Files == null ? null : FaxCmd.Current.Files.ToArray();
             }
-            if (recipients != null || files != null)
-                TakeFax(recipients, files);
+            if (recipients == null && files == null)
+                return false;
+            TakeFax(recipients, files);
+            return true;
         }
 
         /// <summary>

@@ -49,7 +49,7 @@ namespace fax.Ui.MainMenuPanels
             body.Controls.Add(numLimit);
             chkAttachReport.Text = LanguageConstStrings.Current["TXT_ATTACH_TRANSMISSION_REPORT"];
             body.Controls.Add(chkAttachReport);
-            body.Controls.Add(new Label { Text = LanguageConstStrings.Current["TXT_ATTACHMENT"], AutoSize = true });
+            body.Controls.Add(new Label { Text = LanguageConstStrings.Current["TXT_ATTACHMENT"] + " " + LanguageConstStrings.Current["TXT_COLUMNHEADER_SIZE"], AutoSize = true });
             body.Controls.Add(numMaxAttachment);
             numLimit.Value = user.GeneralSettings.SingleNotificationLimit;
             chkAttachReport.Checked = user.GeneralSettings.AttachTransmissionReport;
