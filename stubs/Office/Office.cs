@@ -2,7 +2,8 @@
 // a host program that can't be had here. Only the members the add-ins use. Each application
 // holds one document made from a file; saving or exporting it as PDF writes a plain PDF of the
 // file's text, and printing hands the file to the printer it is given (`lp -d PRINTER`). Members
-// that the add-ins reach by late binding are public members with the argument counts they use.
+// that the add-ins reach by late binding are public members with the argument counts they use;
+// their optional parameters take Missing.Value, as COM's do.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -132,7 +133,8 @@ namespace Microsoft.Office.Interop.Excel
         public Dictionary<object, object> Worksheets { get; private set; }
         public void Activate() { }
 
-        public void PrintOut(object From, object To, object Copies, object Preview, object ActivePrinter, object PrintToFile, object Collate, object PrToFileName)
+        public void PrintOut(object From = null, object To = null, object Copies = null, object Preview = null, object ActivePrinter = null, object PrintToFile = null,
+            object Collate = null, object PrToFileName = null)
         {
             application.ActivePrinter = (string)ActivePrinter;
             Print((string)ActivePrinter);
@@ -199,8 +201,8 @@ namespace Microsoft.Office.Interop.Visio
         public Document(Application application, string file) : base(file) { this.application = application; }
         public Pages Pages { get; } = new Pages();
 
-        public void PrintOut(VisPrintOutRange PrintRange, object FromPage, object ToPage, object ScaleCurrentViewToPaper, object PrinterName,
-            object PrintToFile, object OutputFilename, object Copies, object Collate, object ColorAsBlack)
+        public void PrintOut(VisPrintOutRange PrintRange, object FromPage = null, object ToPage = null, object ScaleCurrentViewToPaper = null, object PrinterName = null,
+            object PrintToFile = null, object OutputFilename = null, object Copies = null, object Collate = null, object ColorAsBlack = null)
         {
             application.ActivePrinter = (string)PrinterName;
             Print((string)PrinterName);
