@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Threading;
 using System.Windows.Forms;
 using fax.Classes;
 using fax.Classes.Contacts;
@@ -55,8 +54,7 @@ namespace fax.Ui.MainMenuPanels
         {
             Dictionary<string, string> read = contacts;
             btnStartImport.Enabled = false;
-            LoadData();
-            Thread thread = new Thread(() =>
+            RunThread(() =>
             {
                 int saved = 0;
                 Contacts.Current.DownloadContacts();
@@ -64,11 +62,8 @@ namespace fax.Ui.MainMenuPanels
                     if (Contacts.Current.AddContact(contact.Key, contact.Value) != null)
                         saved++;
                 Contacts.Current.SaveContacts();
-                StopLoadData();
-                try { Invoke(new DelegateLoad(() => lblResult.Text = string.Format(LanguageConstStrings.Current["TXT_IMPORT"], saved, read.Count))); } catch { }
-            }) { IsBackground = true };
-            lock (LstThreads) { LstThreads.Add(thread); }
-            thread.Start();
+                return () => lblResult.Text = string.Format(LanguageConstStrings.Current["TXT_IMPORT"], saved, read.Count);
+            }, error => lblResult.Text = error);
         }
     }
 }
