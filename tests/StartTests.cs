@@ -27,6 +27,8 @@ namespace DorroLor.Tests
         [Fact]
         public void SignUpThenLogInWithAWrongAndTheRightPassword()
         {
+            // the language the program sends under the C locale, whose culture is the invariant one
+            typeof(ConstantManager).GetProperty("CultureID").SetValue(null, System.Globalization.CultureInfo.InvariantCulture.TwoLetterISOLanguageName);
             string email = Guid.NewGuid().ToString("N") + "@example.com";
             ucSignUp signUp = new ucSignUp();
             Run(signUp, s => { Type(s, "txtName", "Ann"); Type(s, "txtEmail", email); Type(s, "txtPassword", "a"); Type(s, "txtPasswordRepeat", "b"); Click(s, "btnSubmit"); }, s => Error(s) != "");
@@ -37,6 +39,8 @@ namespace DorroLor.Tests
             Run(login, s => { Type(s, "txtUsername", email); Type(s, "txtPassword", "wrong"); Click(s, "btnLogin"); }, s => Error(s) != "");
             Assert.Equal("Wrong user name or password.", Error(login));
             Assert.Equal(UcResult.MainMenu, Run(new ucLogin("en"), s => { Type(s, "txtUsername", email); Type(s, "txtPassword", "pw"); Click(s, "btnLogin"); }));
+            fax.Classes.User.DorroLorUser.CurrentUser.LoadCultureInfo();
+            Assert.Equal("en", fax.Classes.User.DorroLorUser.CurrentUser.Culture.Name);
         }
 
         [Fact]

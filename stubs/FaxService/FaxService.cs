@@ -326,10 +326,16 @@ namespace FaxService
                 return Fail("user_email_already_exist", "A user with this e-mail already exists.");
             XElement user = new XElement("user", new XAttribute("username", r["username"]), new XAttribute("password", r["password"]),
                 new XAttribute("name", r["name"]), new XAttribute("email", r["email"]), new XAttribute("credit", "0"), new XAttribute("created", Now),
-                new XAttribute("chosen_culture", r["culture"] == "" ? "en-US" : r["culture"]), new XAttribute("chosen_currency", "EUR"),
+                new XAttribute("chosen_culture", Offered(r["culture"])), new XAttribute("chosen_currency", "EUR"),
                 new XAttribute("chosen_timezone", "Europe/Berlin"));
             _state.Root.Add(user);
             return UserReply(user, true);
+        }
+
+        /// <summary>The language when the languages list offers it, else English</summary>
+        string Offered(string culture)
+        {
+            return _common.Element("LanguagesList").Elements().Any(l => (string)l.Attribute("code") == culture) ? culture : "en";
         }
 
         Reply AddCredit(Request r)
@@ -364,7 +370,7 @@ namespace FaxService
             if (r["profile"] == "user" && properties.ContainsKey("mobile") && !Regex.IsMatch(properties["mobile"], @"^\+?\d{6,15}$"))
                 return Fail("invalid_mobile_number", "The mobile number is not valid.");
             foreach (KeyValuePair<string, string> p in properties)
-                r.User.SetAttributeValue(r["profile"] == "user" ? p.Key : r["profile"] + "_" + p.Key, p.Value);
+                r.User.SetAttributeValue(r["profile"] == "user" ? p.Key : r["profile"] + "_" + p.Key, p.Key == "chosen_culture" ? Offered(p.Value) : p.Value);
             return Ok();
         }
 
