@@ -1,11 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using fax.Classes.Fax;
+using fax.Classes.FaxCmd;
 using fax.Classes.Misc;
 using fax.Classes.ThreadArgs;
 using fax.Ui;
+using fax.Ui.MainMenuPanels;
 using WeltaLin;
 using Xunit;
 using static DorroLor.Tests.Screens;
@@ -50,20 +54,47 @@ namespace DorroLor.Tests
             Assert.Equal(UcResult.Login, Run(new ucMainMenu(), s => Click(s, "btnSignOut")));
         }
 
+        /// <summary>
+        /// fax.exe as Program.Main joins it, logged in: its server, then its window with the main
+        /// menu on a UI thread (the start-up screens left out); a later instance hands a file over,
+        /// then stop.
+        /// </summary>
         [Fact]
-        public void ALaterInstanceHandsItsArgumentsOver()
+        public void ALaterInstanceHandsItsArgumentsOverAndStopClosesTheWindowOnASendFaxPage()
         {
-            string[] received = null;
-            using (Server server = Server.Create("test_" + Guid.NewGuid().ToString("N")))
+            string user = "test_" + Guid.NewGuid().ToString("N");
+            string file = Path.Combine(Path.GetTempPath(), "handed over.txt");
+            System.IO.File.WriteAllText(file, "hello");
+            fax.Classes.User.DorroLorUser.Create("Ann", "pw", Guid.NewGuid().ToString("N") + "@example.com", "en");
+            Type program = typeof(frmContainer).Assembly.GetType("fax.Program");
+            BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+            Thread ui = new Thread(() =>
             {
-                string name = (string)typeof(Server).GetField("pipeName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(server);
-                server.OnAppendArgs += args => received = args;
-                server.Start();
-                new Client(name.Substring("DorroLor_".Length)).Send(new[] { "file=/tmp/a b.pdf", "recipient=4930555000;Bob" });
-                for (int i = 0; i < 100 && received == null; i++)
-                    Thread.Sleep(50);
+                frmContainer form = new frmContainer();
+                form.Load -= (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), form, "frmContainer_Load");
+                IntPtr handle = form.Handle;
+                typeof(frmContainer).GetMethod("AppendControl", hidden).Invoke(form, new object[] { new ucMainMenu() });
+                program.GetMethod("CreateServer", hidden).Invoke(null, new object[] { user });
+                program.GetField("fContainer", hidden).SetValue(null, form);
+                Application.Run(form);
+            }) { IsBackground = true };
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            try
+            {
+                new Client(user).Send(new[] { "file=" + file });
+                WaitFor(() => ucMainMenu.CurrentPage is ucPanelRecipients);
+                Assert.Equal(file, FaxCmd.Current.Files.Single().File);
+                new Client(user).Send(new[] { "stop" });
+                WaitFor(() => !ui.IsAlive);
+                Assert.False(ui.IsAlive);
             }
-            Assert.Equal(new[] { "file=/tmp/a b.pdf", "recipient=4930555000;Bob" }, received);
+            finally
+            {
+                FaxCmd.Current.Remove();
+                FaxJob.StaticDispose();
+                typeof(frmContainer).GetProperty("CurrentPage").SetValue(null, null);
+            }
         }
 
         [Fact]

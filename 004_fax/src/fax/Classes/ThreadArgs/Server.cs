@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Pipes;
 using System.Threading;
+using System.Windows.Forms;
 
 namespace fax.Classes.ThreadArgs
 {
@@ -9,13 +10,15 @@ namespace fax.Classes.ThreadArgs
 
     /// <summary>
     /// Listens on a named pipe named after the user; each message is the arguments of a later
-    /// fax.exe of that user, one per line.
+    /// fax.exe of that user, one per line. OnAppendArgs is raised on the thread that started the
+    /// server, the UI thread, as a window message would bring the arguments there.
     /// </summary>
     public class Server : IDisposable
     {
         public event AppendArgs OnAppendArgs;
         private string pipeName;
         private Thread thread;
+        private Control invoker;
         private bool disposed;
 
         private Server(string name)
@@ -30,6 +33,8 @@ namespace fax.Classes.ThreadArgs
 
         public void Start()
         {
+            invoker = new Control();
+            invoker.CreateControl();
             thread = new Thread(Listen) { IsBackground = true, Name = "ThreadArgsServer" };
             thread.Start();
         }
@@ -43,7 +48,7 @@ namespace fax.Classes.ThreadArgs
                     pipe.WaitForConnection();
                     string text = new StreamReader(pipe).ReadToEnd();
                     if (OnAppendArgs != null && text != "")
-                        OnAppendArgs(text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries));
+                        invoker.BeginInvoke(OnAppendArgs, new object[] { text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries) });
                 }
             }
         }
