@@ -10,6 +10,7 @@ using fax.Classes.FaxCmd;
 using fax.Classes.Misc;
 using fax.Classes.User;
 using fax.Ui;
+using fax.Ui.MainMenuPanels;
 using Xunit;
 using static DorroLor.Tests.Screens;
 
@@ -70,6 +71,13 @@ namespace DorroLor.Tests
             WaitFor(() => menu.Controls.Find("lblPrice", true).Length > 0 && Find<Label>(menu, "lblPrice").Text != "");
         }
 
+        /// <summary>Whether the recipients step still loads its list</summary>
+        private static bool LoadingRecipients()
+        {
+            System.Threading.Thread load = (System.Threading.Thread)typeof(ucPanelRecipients).GetProperty("ThreadLoad", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ucMainMenu.CurrentPage);
+            return load == null || load.IsAlive;
+        }
+
         private static void Send(ucMainMenu menu, string error)
         {
             Click(menu, "btnNext");
@@ -98,6 +106,10 @@ namespace DorroLor.Tests
             HandOver(text);
             WaitFor(() => menu.Controls.Find("lstFiles", true).Length > 0 && Find<ListBox>(menu, "lstFiles").Items.Count == 1);
             Assert.Equal("shell", FaxJob.Current.Files.Single().App);
+            // a later hand-over brings the earlier file again: the fax keeps it once
+            HandOver("file=" + pdf);
+            WaitFor(() => FaxJob.Current.Files.Count > 2, 3);
+            Assert.Equal(new[] { text, pdf }, FaxJob.Current.Files.Select(f => f.Path));
             ToFinal(menu);
             Send(menu, "You have not enough credit to send this fax.");
             Assert.Equal("You have not enough credit to send this fax.", Error(menu));
@@ -112,6 +124,17 @@ namespace DorroLor.Tests
             ucMainMenu menu = MainMenu(m => true);
             HandOver("file=" + pdf, "recipient=4930555000;Bob");
             WaitFor(() => menu.Controls.Find("lstFiles", true).Length > 0 && Find<ListBox>(menu, "lstFiles").Items.Count == 1);
+            // Back shows Bob ticked; unticked, Next takes him out of the fax
+            Click(menu, "btnBack");
+            WaitFor(() => ucMainMenu.CurrentPage is ucPanelRecipients && !LoadingRecipients());
+            ListViewItem bob = Find<ListView>(menu, "lvRecipients").Items.Cast<ListViewItem>().Single();
+            Assert.True(bob.Checked);
+            bob.Checked = false;
+            Type(menu, "txtNumber", "+44 20 7123 4567");
+            Click(menu, "btnAdd");
+            Click(menu, "btnApply");
+            WaitFor(() => menu.Controls.Find("lstFiles", true).Length > 0);
+            Assert.Equal("+44 20 7123 4567", FaxJob.Current.Recipients.Single().FaxNumber);
             ToFinal(menu);
             Send(menu, "You have not enough credit to send this fax.");
             ShoppingApi.AddCreditToSandboxUser(1, "test");
@@ -119,7 +142,7 @@ namespace DorroLor.Tests
             Assert.NotEmpty(menu.Controls.Find("lblFinished", true));
             Assert.Null(FaxCmd.Current.Recipients);
             WeltaLin.ApiResponse sent = FaxHistoryApi.ListOutboxFaxes(1, 15).GetList("OutboxFaxes")[0];
-            Assert.Equal("+4930555000", sent.Get("formatted_number", ""));
+            Assert.Equal("+442071234567", sent.Get("formatted_number", ""));
 
             HandOver("file=" + pdf, "recipient=4930555000;Bob");
             WaitFor(() => menu.Controls.Find("lstFiles", true).Length > 0 && Find<ListBox>(menu, "lstFiles").Items.Count > 0);

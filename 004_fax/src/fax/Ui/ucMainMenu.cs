@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using fax.Api;
@@ -110,7 +111,8 @@ namespace fax.Ui
                 {
                     foreach (RecipientCmd recipient in recipients ?? new RecipientCmd[0])
                         errors += FaxJob.Current.AddRecipient(new FaxRecipient(recipient.Number, recipient.Name, enumRecipientType.cmd_line), VersionOS.Create());
-                    foreach (FileCmd file in files ?? new FileCmd[0])
+                    // FaxCmd hands in again every file of earlier hand-overs: those the fax holds stay once
+                    foreach (FileCmd file in (files ?? new FileCmd[0]).Where(f => !FaxJob.Current.Files.Exists(held => held.Path == f.File)))
                     {
                         try { FaxJob.Current.AddFile(Path.GetFileName(file.File), file.File, file.App, file.AppVersion); }
                         catch (Exception ex) { errors += ex.Message; }

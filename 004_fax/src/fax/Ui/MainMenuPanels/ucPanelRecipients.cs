@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using fax.Classes.Contacts;
@@ -112,6 +113,11 @@ namespace fax.Ui.MainMenuPanels
                     CheckedRecipients.Clear();
                     foreach (Contact contact in contacts)
                         lvRecipients.Items.Add(new ListViewItem(new[] { contact.FaxNumber, contact.Name }));
+                    // the fax's recipients ticked; those that are not saved contacts as rows of their own
+                    if (action == ucPanelRecipientsAction.LoadRecipients && FaxJob.Current != null)
+                        foreach (FaxRecipient recipient in FaxJob.Current.Recipients)
+                            (lvRecipients.Items.Cast<ListViewItem>().FirstOrDefault(item => item.Text == recipient.FaxNumber)
+                                ?? lvRecipients.Items.Add(new ListViewItem(new[] { recipient.FaxNumber, recipient.Name }))).Checked = true;
                     chBoxAll.Visible = contacts.Count > 0;
                 }));
             }
@@ -170,7 +176,8 @@ namespace fax.Ui.MainMenuPanels
         }
 
         /// <summary>
-        /// Adds the ticked contacts to the fax and goes on to its files
+        /// Takes the unticked recipients out of the fax, adds the ticked contacts and goes on to
+        /// its files
         /// </summary>
         protected virtual void btnRemoveApply_Click(object sender, EventArgs e)
         {
@@ -180,6 +187,12 @@ namespace fax.Ui.MainMenuPanels
             new Thread(() =>
             {
                 string errors = "";
+                foreach (FaxRecipient recipient in FaxJob.Current.Recipients.FindAll(r => !checkedRecipients.ContainsKey(r.FaxNumber)))
+                {
+                    string error = FaxJob.Current.RemoveRecipient(recipient);
+                    if (error != "")
+                        errors += recipient.FaxNumber + ": " + error + "\n";
+                }
                 foreach (KeyValuePair<string, string> item in checkedRecipients)
                 {
                     if (FaxJob.Current.Recipients.Exists(r => r.FaxNumber == item.Key))
