@@ -10,7 +10,7 @@ namespace WeltaLin
         {
             _fileName = "weltalin_call_cache.txt";
 
-            _cacheFolder = Environment.GetEnvironmentVariable("TMP");
+            _cacheFolder = Path.GetTempPath();
             _fullName = Path.Combine(_cacheFolder, _fileName);
         }
 
@@ -40,7 +40,8 @@ namespace WeltaLin
                 if (pair.Length > 0)
                 {
                     double expires1;
-                    if (Double.TryParse(pair[0], out expires1))
+                    // The seconds follow "max-age=" up to the next directive, e.g. "public, max-age=600, private".
+                    if (Double.TryParse(pair[pair.Length - 1].Split(',')[0], out expires1))
                     {
                         expirationDate = DateTime.Now.AddSeconds(expires1);
                         return true;

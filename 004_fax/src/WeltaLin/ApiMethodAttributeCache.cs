@@ -15,10 +15,9 @@ namespace WeltaLin
     {
         protected override void PrepareCachingFolder()
         {
-            // The cache file sits in the folder named by the TMP environment variable; if TMP is
-            // unset, Path.Combine gets null and throws.
+            // The cache file sits in the temporary folder (TMP where it is set).
             _fileName = "weltalin_attribute_cache.txt";
-            _cacheFolder = System.Environment.GetEnvironmentVariable("TMP");
+            _cacheFolder = Path.GetTempPath();
             _fullName = Path.Combine(this._cacheFolder, this._fileName);           
         }
         /// <summary>

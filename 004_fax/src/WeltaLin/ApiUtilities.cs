@@ -19,12 +19,11 @@ namespace WeltaLin
         /// <returns>Param value</returns>
         public static string GetRequestParamValue(object param, bool uriEncode)
         {
-            string s = param.ToString();            
+            // Bool.ToString() gives "True", so a boxed bool is lowercased first.
+            string s = param is bool ? param.ToString().ToLower() : param.ToString();            
             //reformat bool value to numeric value
             if (s.Equals("true"))
             {
-                // Bool.ToString() gives "True", so a boxed bool is not mapped to 1/0 here and is
-                // passed through as "True".
                 s = "1";       
             }
             else if (s.Equals("false"))

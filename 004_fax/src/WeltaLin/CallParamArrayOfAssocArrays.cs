@@ -25,9 +25,9 @@ namespace WeltaLin
             {
                 foreach (KeyValuePair<string, object> columnData in rowData)
                 {
-                    // A null column value makes ToString throw here, unlike GetRequestString,
-                    // which skips nulls.
-                    retValue.Add(columnData.Value.ToString());
+                    // Null column values are skipped, as in GetRequestString.
+                    if (columnData.Value != null)
+                        retValue.Add(columnData.Value.ToString());
                 }
             }
             return retValue;

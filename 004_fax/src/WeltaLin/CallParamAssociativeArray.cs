@@ -28,8 +28,7 @@ namespace WeltaLin
             List<string> retValue = new List<string>();
             foreach (KeyValuePair<string, object> data in this)
             {
-                // Null values are skipped here but still reach GetRequestParamValue in
-                // GetRequestString, where ToString throws.
+                // Null values are skipped, here and in GetRequestString.
                 if (data.Value != null)
                 {
                     retValue.Add(data.Value.ToString());
@@ -44,7 +43,8 @@ namespace WeltaLin
             foreach (KeyValuePair<string, object> p in this)
             {
                 //construct in form of param[x] = value
-                retValue += key + "[" + p.Key + "]=" + ApiUtilities.GetRequestParamValue(p.Value,true) + "&";
+                if (p.Value != null)
+                    retValue += key + "[" + p.Key + "]=" + ApiUtilities.GetRequestParamValue(p.Value,true) + "&";
             }
             return retValue;
         }

@@ -75,6 +75,9 @@ namespace WeltaLin
                         return false;
                     }
                 }
+                // An XML reply holds no file data, so there is nothing to save.
+                if (FileData == null)
+                    return false;
                 // Saving under a new name also renames this object, so later SaveTo(directory,
                 // ...) calls use that name.
                 Filename = fileName;
@@ -82,8 +85,6 @@ namespace WeltaLin
                 using (FileStream fs = new FileStream(finalName,
                     FileMode.Create, FileAccess.Write))
                 {                    
-                    // Throws if FileData is null, which happens for XML replies; the error is
-                    // rethrown as a plain Exception.
                     fs.Write(FileData, 0, FileData.Length);
                 }
                 if (File.Exists(finalName))

@@ -219,7 +219,7 @@ namespace fax.Api
             }
             if (res.State != WeltaLin.ApiResultState.Success)
             {
-                AppUtility.SendErrorMessage(message, "");
+                AppUtility.SendErrorMessage(message + "error: " + res.ErrorMessage + "\n", "");
                 throw new Exception(res.ErrorMessage);
             }
             // Copied into a List so that callers get a standard collection instead of an ApiList.

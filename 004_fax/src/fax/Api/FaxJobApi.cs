@@ -186,8 +186,7 @@ namespace fax.Api
         }
 
         /// <summary>
-        /// Returns an error text to show, or an empty string both on success and when the service
-        /// never answers.
+        /// Returns an error text to show, or an empty string on success.
         /// </summary>
         public static string Send(string send_at, string send_at_timezone)
         {
@@ -219,9 +218,8 @@ namespace fax.Api
                 }
                 if (res == null)
                 {
-                    // After six requests with no answer the result is empty, the same as success,
-                    // so callers cannot tell the two apart.
-                    return "";
+                    // After six requests with no answer the fax counts as not sent.
+                    return LanguageConstStrings.Current["TXT_STATE_DELIVERY_ERROR"];
                 }
             }
             if (res.State != WeltaLin.ApiResultState.Success)
@@ -246,12 +244,12 @@ namespace fax.Api
                         return invalid_datetime_error;
                     }
                 }
-                // A failed answer with no message ends up returning an empty string, the same as
-                // success.
-                if (res.ErrorMessage != null)
+                // A failed answer with no message counts as not sent, too.
+                if (res.ErrorMessage != "")
                 {
                     return res.ErrorMessage;
                 }
+                return LanguageConstStrings.Current["TXT_STATE_DELIVERY_ERROR"];
             }
             return "";
         }
@@ -284,7 +282,7 @@ namespace fax.Api
                 }
                 if (res == null)
                 {
-                    return "";
+                    return LanguageConstStrings.Current["TXT_STATE_DELIVERY_ERROR"];
                 }
             }
             if (res.State != WeltaLin.ApiResultState.Success)

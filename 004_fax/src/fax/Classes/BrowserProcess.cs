@@ -157,6 +157,8 @@ namespace fax.Classes
             }
             catch
             {
+                if (key != null)
+                    key.Close();
                 return string.Empty;
             }
             return browserPath;

@@ -11,16 +11,19 @@ namespace fax.Classes
         #region Methods
 
         /// <summary>
-        /// Enlarges the image by border pixels per side and draws border nested dark gray
-        /// rectangles; border 2 on 100x50 gives 104x54.
+        /// Enlarges the image by border pixels per side and frames it with border nested dark
+        /// gray rectangles; border 2 on 100x50 gives 104x54.
         /// </summary>
         public static Image AddBorder(Image original, int border = 1)
         {
             if (original == null) return null;
-            var result = new Bitmap(original, new Size(original.Width + (border * 2), original.Height + (border * 2)));
+            var result = new Bitmap(original.Width + (border * 2), original.Height + (border * 2));
             using (var gr = Graphics.FromImage(result))
-                for (var i = 1; i <= border; i++)
-                    gr.DrawRectangle(Pens.DarkGray, i, i, result.Width - i * 2, result.Height - i * 2);
+            {
+                gr.DrawImage(original, border, border, original.Width, original.Height);
+                for (var i = 0; i < border; i++)
+                    gr.DrawRectangle(Pens.DarkGray, i, i, result.Width - 1 - i * 2, result.Height - 1 - i * 2);
+            }
             return result;
         }
 

@@ -61,10 +61,9 @@ namespace fax.Classes
                     {
                         // GDI+ needs the stream open for the image's life, so the image is copied
                         // into a Bitmap; an unreadable image leaves ImageFile null.
-                        MemoryStream ms = new MemoryStream(dFile.FileData);                        
-                        Image img = Image.FromStream(ms);
-
-                        ImageFile = new Bitmap(img);
+                        using (MemoryStream ms = new MemoryStream(dFile.FileData))
+                        using (Image img = Image.FromStream(ms))
+                            ImageFile = new Bitmap(img);
                     }
                     catch
                     {

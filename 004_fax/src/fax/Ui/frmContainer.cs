@@ -66,7 +66,7 @@ namespace fax.Ui
                       RegistryKeyPermissionCheck.ReadSubTree);
                     if (regKey == null)
                         throw new Exception();
-                    string pathOfficeInstallDir = regKey.GetValue("InstallDirOfficeIntegrations").ToString();
+                    string pathOfficeInstallDir = regKey.GetValue("InstallDirOfficeIntegrations", "").ToString();
                     regKey.Close();
                     if (pathOfficeInstallDir == "")
                         return "";

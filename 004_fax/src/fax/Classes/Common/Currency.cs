@@ -116,12 +116,13 @@ namespace fax.Classes.Common
                     }
                 }
 
-                // On a failure state the cache is left empty, not filled with USD. The string[]
-                // overload then returns null.
+                // On a failure state an empty list is returned and nothing is cached, so the next
+                // call asks again. The string[] overload then returns null.
                 if (list.State != ApiResultState.Success)
                 {
                     AppUtility.DisplayError(list.ErrorMessage);
-                    return Currencies;
+                    Currencies = null;
+                    return new List<Currency>();
                 }
 
                 foreach (ApiResponse obj in list.GetList("CurrencyList"))

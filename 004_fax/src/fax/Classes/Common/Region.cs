@@ -156,11 +156,13 @@ namespace fax.Classes.Common
 
         /// <summary>
         /// Keeps the filtered list in TmpRegions so a selected index maps back to a Region. Where
-        /// can return null, and Count on null then throws.
+        /// can return null, and so does this then.
         /// </summary>
         public static string[] WhereArr(string cultureCode)
         {
             TmpRegions = Where(cultureCode);
+            if (TmpRegions == null)
+                return null;
             string[] tmp = new string[TmpRegions.Count];
             int idx = -1;
             foreach (Region r in TmpRegions)

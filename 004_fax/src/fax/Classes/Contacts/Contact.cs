@@ -232,10 +232,10 @@ namespace fax.Classes.Contacts
                 return result;
             }
             // A new contact is saved on the service; a number it refuses gives null.
-            ContactsAcessDownload.Release();
             var contact = Contact.Add(faxNumber, name);
             if (contact != null)
                 ListSavedContacts.Add(contact);
+            ContactsAcessDownload.Release();
             return contact;
         }
 
@@ -343,8 +343,8 @@ namespace fax.Classes.Contacts
                                     break;
                             }
                         }
-                        // Entries without a uuid or fax number are skipped.
-                        if (contUuid != "" && contFax != "")
+                        // Entries without a fax number are skipped; an empty uuid marks a local one.
+                        if (contFax != "")
                             ListSavedContacts.Add(new Contact(contUuid, contFax, contName));
                     }
             }
@@ -368,7 +368,7 @@ namespace fax.Classes.Contacts
 
         /// <summary>
         /// Writes on a background thread, so the call returns before the file is written; errors
-        /// are ignored.
+        /// are ignored. The list is held through the semaphore while it is written.
         /// </summary>
         public void SaveContacts()
         {
@@ -376,6 +376,7 @@ namespace fax.Classes.Contacts
             {
                 FileStream fs = null;
                 XmlTextWriter writer = null;
+                ContactsAcessDownload.WaitOne();
                 try
                 {
                     // FileMode.Create truncates the existing file before writing.
@@ -408,6 +409,7 @@ namespace fax.Classes.Contacts
                         fs.Close();
                         fs.Dispose();
                     }
+                    ContactsAcessDownload.Release();
                 }
             })
             {

@@ -124,16 +124,17 @@ namespace fax.Classes.Fax
                     if (downloadedPreview.FileData.Length != size)
                     {
                         repetitionsLength++;
-                        // The counters are fields and are never reset, so the ten retries on a
-                        // mismatch are shared by all calls on this instance. The nested GetPreview
-                        // result is ignored and this call goes on to save the file it already
-                        // holds.
+                        // A mismatch is downloaded again, up to ten times; the retry's result is
+                        // this call's, and the counters start again once a download is whole.
                         if (repetitionsLength < 11)
                         {
-                            GetPreview();
+                            return GetPreview();
                         }
                         else
+                        {
+                            repetitionsLength = 0;
                             return LanguageConstStrings.Current["ERR_DOWNLOAD_MISMATCH_FILESIZE"];
+                        }
                     }
                 }
                 if (this.PreviewContentMd5 != "" && md5 != this.PreviewContentMd5)
@@ -141,11 +142,15 @@ namespace fax.Classes.Fax
                     repetitionsHash++;
                     if (repetitionsHash < 11)
                     {
-                        GetPreview();
+                        return GetPreview();
                     }
                     else
+                    {
+                        repetitionsHash = 0;
                         return LanguageConstStrings.Current["ERR_DOWNLOAD_MISMATCH_CHECKSUM"];
+                    }
                 }
+                repetitionsLength = repetitionsHash = 0;
                 string dirPath = Ui.frmContainer.PathDirView + "\\Covers";
                 if (!Directory.Exists(dirPath))
                 {
@@ -153,14 +158,14 @@ namespace fax.Classes.Fax
                 }
                 try
                 {
-                    // Any exception from saving is swallowed; Preview then keeps its old value and
-                    // the method still returns "".
+                    // An exception from saving is returned as the error; Preview keeps its old
+                    // value.
                     if (downloadedPreview.SaveTo(dirPath, true))
                     {
                         Preview = dirPath + "\\" + downloadedPreview.Filename;
                     }
                 }
-                catch { }
+                catch (Exception ex) { return ex.Message; }
                 return "";
             }
         }

@@ -262,11 +262,12 @@ namespace fax.Classes.Fax
             }
         }
         /// <summary>
-        /// The result of Send is discarded.
+        /// Gives the error of Send, or "" when the fax was sent.
         /// </summary>
-        public void Send()
+        public string Send()
         {
             string recipientsError = global::fax.Api.FaxJobApi.Send("", "");
+            return recipientsError;
         }
         public void RemoveRecipients()
         {
@@ -375,8 +376,8 @@ namespace fax.Classes.Fax
             else
             {
                 // A "no_fax" code between <code> and </code> in the error response makes the
-                // method create a new job and retry the recipient on it. The counter is static
-                // across attempts only through this instance and caps this at 49 retries.
+                // method create a new job and retry the recipient on it. The counter is handed on
+                // to each new job and caps this at 49 retries.
                 string str = addResult.ResponseData.XmlResponse.InnerXml;
                 int inx = str.IndexOf("<code>");
                 int linx = str.IndexOf("</code>");
@@ -391,6 +392,7 @@ namespace fax.Classes.Fax
                         Create();
                         if (_current != null)
                         {
+                            _current.countAddRecipient = countAddRecipient;
                             string result = _current.AddRecipient(recipient, os);
                             return result;
                         }
@@ -515,11 +517,12 @@ namespace fax.Classes.Fax
             // A null fileToRemove has already thrown on FileUuid before this check.
             if (fileToRemove == null || !_files.Contains(fileToRemove))
                 return "";
-            _files.Remove(fileToRemove);
 
 
+            // The file leaves the local list only when the service removed it too.
             if (result.State == ApiResultState.Success)
             {
+                _files.Remove(fileToRemove);
                 return "";
             }
             else

@@ -70,6 +70,7 @@ namespace fax.Classes.Fax
                     AppUtility.SendErrorMessage(errorMessage, "");
                     return false;
                 }
+                AppUtility.SendErrorMessage(errorMessage + "error: " + result.ErrorMessage + "\n", "");
                 return false;
             }
             // The server's formatted number replaces FaxNumber whenever one is returned, even when

@@ -840,10 +840,11 @@ namespace fax.Classes.Misc
         private string GetLocationCountryISO()
         {
             var ns = string.Empty;
+            XmlTextReader reader = null;
             try
             {
                 // Initialize the WebRequest.
-                var reader = new XmlTextReader(new WebClient().OpenRead(System.Configuration.ConfigurationManager.AppSettings["GeoLocationUrl"] ?? "http://freegeoip.net/xml/"));
+                reader = new XmlTextReader(new WebClient().OpenRead(System.Configuration.ConfigurationManager.AppSettings["GeoLocationUrl"] ?? "http://freegeoip.net/xml/"));
                 // Setting the resolver to null stops the reader from fetching any DTD or external
                 // entity that the response names.
                 reader.XmlResolver = null;
@@ -884,6 +885,12 @@ namespace fax.Classes.Misc
             catch (Exception)
             {
                 return "";
+            }
+            finally
+            {
+                // Closing the reader closes the response stream too.
+                if (reader != null)
+                    reader.Close();
             }
         }
         #endregion

@@ -102,15 +102,17 @@ namespace fax.Classes.Misc
             }
 
             // Reloads only when the culture changes; a missing culture file gives an empty
-            // Current, so every lookup falls back to English.
+            // Current, so every lookup falls back to English. A file that cannot be read gives
+            // null and keeps the language loaded before.
             if (Current == null || Current.cultureID != cultureID)
             {
-                Current = new LanguageConstStrings(cultureID);
+                LanguageConstStrings loaded = new LanguageConstStrings(cultureID);
                 if (File.Exists(frmContainer.PathDir + "\\" + cultureID + ".xml"))
                 {
-                    if (!Current.GetParams("setting"))
-                        Current = null;
+                    if (!loaded.GetParams("setting"))
+                        return null;
                 }
+                Current = loaded;
             }
 
             return Current;
@@ -136,15 +138,14 @@ namespace fax.Classes.Misc
                     if (reader.NodeType == XmlNodeType.Element)
                     {
                         // Only attributes of setting elements are read, each attribute being one
-                        // string; a duplicate name across settings throws and fails the whole
-                        // load.
+                        // string; a name repeated across settings keeps its last value.
                         if (tag.Equals(reader.Name) && reader.HasAttributes)
                         {
 
                             for (int i = 0; i < reader.AttributeCount; i++)
                             {
                                 reader.MoveToAttribute(i);
-                                parametrs.Add(reader.Name, reader.Value);
+                                parametrs[reader.Name] = reader.Value;
                             }
 
                             reader.MoveToElement();

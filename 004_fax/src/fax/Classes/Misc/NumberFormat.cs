@@ -52,17 +52,17 @@ namespace fax.Classes.Misc
             {
                 if (DorroLorUser.CurrentUser.Culture.NumberFormat.CurrencySymbol == "¥") // yen
                 {
-                    // Yen amounts above 1 drop decimals; others are scaled up until whole, e.g.
+                    // Yen amounts from 1 up drop decimals; others are scaled up until whole, e.g.
                     // 0.05 becomes 0.5 and then 5, so the shown amount differs from val.
-                    if (val > 1)
+                    if (val >= 1)
                         val = Math.Round(val,0);
                     else
                     {
-                        int x = 0;
+                        decimal x = 0;
                         do
                         {
                             val = val * 10;
-                            x = (int)val;
+                            x = decimal.Truncate(val);
                         }
                         while (val > (decimal)x);
                     }

@@ -80,10 +80,10 @@ namespace fax.Classes.Misc
             else
             {
                 // Throws KeyNotFoundException if the dictionary has no attribute named key; Add
-                // always ensures it does.
-                Remove(key, dictionary[key]);
+                // always ensures it does. Entries without that attribute are kept.
                 lock (parametrs)
                 {
+                    parametrs[key].RemoveAll(item => item.ContainsKey(key) && item[key] == dictionary[key]);
                     parametrs[key].Add(dictionary);
                 }
             }
@@ -131,7 +131,7 @@ namespace fax.Classes.Misc
         }
         /// <summary>
         /// With value null a missing key returns an empty string; with a value it is stored as the
-        /// default and returned, so the lookup below then finds it.
+        /// default and returned.
         /// </summary>
         public string Get(string key, string value = null)
         {
@@ -148,6 +148,7 @@ namespace fax.Classes.Misc
                     Dictionary<string, string> d = new Dictionary<string, string>();
                     d.Add(key, value);
                     add(key,d);
+                    return value;
                 }
             }
             return this[key][0][key];

@@ -229,8 +229,8 @@ namespace fax.Classes.User
                     || CurrentUser.Email != email
                     || CurrentUser.FreeCredit != free_credit
                     || CurrentUser.InactiveCredit != inactive_credit
-                    || CurrentUser.SeeCredit != (see_credit == 1 || see_credit == -1)
-                    || CurrentUser.BuyCredit != (buy_credit == 1 || buy_credit == -1)
+                    || CurrentUser.SeeCredit != (see_credit == 1)
+                    || CurrentUser.BuyCredit != (buy_credit == 1)
                     )
                 {
                     Conformity = false;
@@ -283,10 +283,10 @@ namespace fax.Classes.User
                 switch (name)
                 {
                     case "see_credit":
-                        see_credit = (sbyte)(res.Get("allowed", "") == "1" ? 0 : 1);
+                        see_credit = (sbyte)(res.Get("allowed", "") == "1" ? 1 : 0);
                         break;
                     case "buy_credit":
-                        buy_credit = (sbyte)(res.Get("allowed", "") == "1" ? 0 : 1);
+                        buy_credit = (sbyte)(res.Get("allowed", "") == "1" ? 1 : 0);
                         break;
                     case "buy_number":
                     case "transfer_credit":
@@ -438,12 +438,11 @@ namespace fax.Classes.User
                 // being mapped to a .NET pattern index. For example, with Symbol "€", "%v €"
                 // becomes "%v S".
                 string positive = currencyFormat.Get("PositiveFormat", "%v S");
-                // If Symbol is missing, an empty string is passed to Replace, which throws
-                // ArgumentException.
-                positive = positive.Replace(currencyFormat.Get("Symbol", ""), "S");
+                // A missing Symbol is the "$" set above.
+                positive = positive.Replace(info.CurrencySymbol, "S");
                 info.CurrencyPositivePattern = NumberFormat.GetPositiveNumberFormat(positive);
                 string negative = currencyFormat.Get("NegativeFormat", "-%v S");
-                negative = negative.Replace(currencyFormat.Get("Symbol", ""), "S");
+                negative = negative.Replace(info.CurrencySymbol, "S");
                 info.CurrencyNegativePattern = NumberFormat.GetNegativeNumberFormat(negative);
                 this.CurrencyCode = currencyFormat.Get("Code", "");
             }
@@ -641,7 +640,7 @@ namespace fax.Classes.User
                     return _currentUser;//ошибка
                 }
             }
-            else if (res.State != ApiResultState.Success)
+            if (res.State != ApiResultState.Success)
             {
                 throw new Exception(res.ErrorMessage);
             }
@@ -759,6 +758,8 @@ namespace fax.Classes.User
                     {
                         throw new Exception(LanguageConstStrings.Current["TXT_ERROR_LOGIN_INCORRECT_RESPONCE"]);
                     }
+                    if (res.State != ApiResultState.Success)
+                        throw new Exception(res.ErrorMessage);
                 }
                 else
                 {

@@ -40,6 +40,8 @@ namespace fax.Ui.Controls
 			set	
 			{ 
 				this.image_enabled = value;
+				if (this.image_not_enabled != null)
+					this.image_not_enabled.Dispose();
 				// The grey copy is made from a new Bitmap, so the caller's image is left
 				// unchanged. A null image clears both pictures.
 				if (value != null)
@@ -95,6 +97,7 @@ namespace fax.Ui.Controls
 			e.Graphics.FillEllipse(brush, this.Width - 33, this.Height - 33, 30, 30 );
 			e.Graphics.FillRectangle(brush, 16, 2, this.Width - 30, this.Height - 3 );
 			e.Graphics.FillRectangle(brush, 2, 16, this.Width - 3, this.Height - 30 );
+			brush.Dispose();
 
 			if( this.Enabled == true )
 			{
@@ -109,14 +112,14 @@ namespace fax.Ui.Controls
 						if( img != null )
 						{ e.Graphics.DrawImage( img, imgystart, imgxstart, 27, 24 ); }
 						// draw text itself.
-						e.Graphics.DrawString( Text, Font, new SolidBrush(this.ForeColor), new Rectangle(10, imgxstart + 24 + 1, this.Width - 20, (int)sz.Height * 2 ), stringFormat );
+						e.Graphics.DrawString( Text, Font, SystemBrushes.FromSystemColor(this.ForeColor), new Rectangle(10, imgxstart + 24 + 1, this.Width - 20, (int)sz.Height * 2 ), stringFormat );
 						break;
 					case _States.MouseOver:
 						// draw image
 						if( img != null )
 						{ e.Graphics.DrawImage( img, imgystart, imgxstart, 27, 24 ); }
 						// draw text itself.
-						e.Graphics.DrawString( Text, Font, new SolidBrush(this.ForeColor), new Rectangle(10, imgxstart + 24 + 1, this.Width - 20, (int)sz.Height * 2 ), stringFormat );
+						e.Graphics.DrawString( Text, Font, SystemBrushes.FromSystemColor(this.ForeColor), new Rectangle(10, imgxstart + 24 + 1, this.Width - 20, (int)sz.Height * 2 ), stringFormat );
 						Cursor = Cursors.Hand;
 						break;
 					// The pressed look moves the image and the text one pixel right and down.
@@ -125,7 +128,7 @@ namespace fax.Ui.Controls
 						if( img != null )
 						{ e.Graphics.DrawImage( img, imgystart + 1, imgxstart + 1, 27, 24 ); }
 						// draw text itself.
-						e.Graphics.DrawString( Text, Font, new SolidBrush(this.ForeColor), new Rectangle(11, imgxstart + 24 + 2, this.Width - 20, (int)sz.Height * 2 ), stringFormat );
+						e.Graphics.DrawString( Text, Font, SystemBrushes.FromSystemColor(this.ForeColor), new Rectangle(11, imgxstart + 24 + 2, this.Width - 20, (int)sz.Height * 2 ), stringFormat );
 						Cursor = Cursors.Hand;
 						break;
 				}
@@ -135,18 +138,17 @@ namespace fax.Ui.Controls
 				this.ForeColor = SystemColors.GrayText;
 				// define vars
 				img = image_not_enabled;
-				// This replaces the stored border colour, so the border stays grey after
-				// re-enabling until BorderColor is set again.
-				this.borderColor = SystemColors.GrayText;
+				// The border is drawn grey below; the stored border colour is kept.
 
 				// draw image
 				if( img != null )
 				{ e.Graphics.DrawImage( img, imgystart, imgxstart, 27, 24 ); }
 				// draw text itself.
-				e.Graphics.DrawString( Text, Font, new SolidBrush(this.ForeColor), new Rectangle(10, imgxstart + 24 + 1, this.Width - 20, (int)sz.Height * 2 ), stringFormat );
+				e.Graphics.DrawString( Text, Font, SystemBrushes.FromSystemColor(this.ForeColor), new Rectangle(10, imgxstart + 24 + 1, this.Width - 20, (int)sz.Height * 2 ), stringFormat );
 			}
 			
-			Pen LightLinePen = new Pen( this.BorderColor, 2f );
+			stringFormat.Dispose();
+			Pen LightLinePen = new Pen( this.Enabled ? this.BorderColor : SystemColors.GrayText, 2f );
 			// The arcs are offset one pixel from the fill circles, so the 2-pixel pen sits on the
 			// edge.
 			e.Graphics.DrawArc( LightLinePen, 1, 1, 30, 30, 180f, 90f );
@@ -160,6 +162,7 @@ namespace fax.Ui.Controls
 			e.Graphics.DrawLine( LightLinePen, 1, 16, 1, this.Height - 15 );
 			e.Graphics.DrawLine( LightLinePen, this.Width - 2, 16, this.Width - 2, this.Height - 15 );
 			e.Graphics.DrawLine( LightLinePen, 16, this.Height - 2, this.Width - 15, this.Height - 2 );
+			LightLinePen.Dispose();
 
 			}
 		

@@ -67,8 +67,9 @@ namespace fax.Ui.MainMenuPanels
                             {
                                 addedFaxesList.Add(new InboxFaxes(fax, true));
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                AppUtility.SendErrorMessage(ex.ToString(), "");
                             }
                             index++;
                         }
@@ -79,8 +80,9 @@ namespace fax.Ui.MainMenuPanels
                         {
                             addedFaxesList.Add(new InboxFaxes(faxes, true));
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            AppUtility.SendErrorMessage(ex.ToString(), "");
                         }
                         index++;
                     }

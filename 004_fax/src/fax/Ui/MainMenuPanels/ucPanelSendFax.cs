@@ -412,7 +412,9 @@ namespace fax.Ui.MainMenuPanels
         {
             Work(() =>
             {
-                FaxJob.Current.Send();
+                string error = FaxJob.Current.Send();
+                if (error != "")
+                    return error;
                 FaxJob.Current.GetFaxState();
                 if (FaxJob.Current.State == FaxJobState.NotEnoughtCredit)
                     return LanguageConstStrings.Current["TXT_ANDROID_NO_CREDIT"];

@@ -106,6 +106,9 @@ namespace fax.Ui.MainMenuPanels
 
                             DelegateLoad d = new DelegateLoad(() =>
                                 {
+                                    // btnCancel_Click uses this list, on this UI thread, to drop
+                                    // numbers that are already deleted from CheckedRecipients.
+                                    removedRecipients.Add(item.Key);
                                     // Removes only the first checked row whose text matches the
                                     // deleted number. Returning right after Remove stops the
                                     // enumeration of CheckedItems once that collection has
@@ -119,13 +122,10 @@ namespace fax.Ui.MainMenuPanels
                                         }
                                     }
                                 });
-                            // Invoke waits for the UI thread, so the row is gone before the number
-                            // is recorded as removed.
+                            // Invoke waits for the UI thread, so the row is gone and the number
+                            // recorded as removed before the next deletion.
                             Invoke(d);
                             
-                            // btnCancel_Click uses this list to drop numbers that are already
-                            // deleted from CheckedRecipients.
-                            removedRecipients.Add(item.Key);
                             progressBar.Value = ++k;
                         }
                         DelegateLoad dEnd = new DelegateLoad(() =>
@@ -135,8 +135,15 @@ namespace fax.Ui.MainMenuPanels
                             });
                         Invoke(dEnd);
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        // The error is reported and the controls come back, as after a cancel.
+                        if (!(ex is ThreadAbortException) && !IsDisposed)
+                            Invoke(new DelegateLoad(() =>
+                                {
+                                    fax.Classes.Misc.AppUtility.SendErrorMessage(ex.ToString(), "");
+                                    btnCancel_Click(this, EventArgs.Empty);
+                                }));
                     }
                 }));
             ThreadRemoveRecipients.Start();
@@ -164,7 +171,7 @@ namespace fax.Ui.MainMenuPanels
 
             // Removal is stopped through a flag rather than by aborting the thread, so a deletion
             // in progress is not cut off partway.
-            if (ThreadRemoveRecipients != null && ThreadRemoveRecipients.ThreadState == ThreadState.Running)
+            if (ThreadRemoveRecipients != null && ThreadRemoveRecipients.IsAlive)
                 ThreadRemoveRecipientsAbort = true;
 
             // After a cancel, only the numbers not yet deleted stay checked, so Apply can resume
