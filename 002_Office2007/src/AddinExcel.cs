@@ -54,8 +54,9 @@ namespace Office2007
 
                 OfficeIntegrations.Common.ExecuteFile(System.IO.Path.Combine(path, "fax.exe"), "file=\"" + paramFileName + "\"");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                OfficeIntegrations.LogFile.LogException(ex);
             }
         }
     }

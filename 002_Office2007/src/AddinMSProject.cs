@@ -45,8 +45,9 @@ namespace Office2007
                     // Prints one copy, and the final false suppresses preview.
                     msProject.FilePrint(missing, missing, missing, missing, 1, missing, missing, missing, missing, missing, false);
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
+                    OfficeIntegrations.LogFile.LogException(ex);
                 }
             }
         }

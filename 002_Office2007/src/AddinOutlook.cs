@@ -108,7 +108,6 @@ namespace Office2007
         /// </summary>
         private void HandleSelection(List<object> selection)
         {
-            _currentSelection = selection;
             // While recipients are still loading, a new click only brings the waiting dialog
             // forward and the selection is not processed.
             if (WaitingControl.isLoading)
@@ -139,6 +138,9 @@ namespace Office2007
             }
 
 
+            // Kept for the submit handler; a click that only brings an open dialog forward keeps
+            // that dialog's mails.
+            _currentSelection = selection;
             // An empty selection starts the fax program with no arguments.
             if (selection.Count == 0)
             {
@@ -166,9 +168,12 @@ namespace Office2007
 
             var Items = new List<Attachment>();
 
-            // A false result abandons the wizard even though its handlers are already attached.
+            // A false result disposes of the wizard, whose handlers are already attached.
             if (!OutlookAddinHelper.AddAttachmentsToList(Items, selection))
+            {
+                dialog.Dispose();
                 return;
+            }
 
             if (Items.Count != 0)
             {

@@ -59,15 +59,15 @@ namespace OfficeIntegrations
 
         private void GetVersion()
         {
-            // Checks run newest first and match any substring of HostVersion. A version that
-            // matches none becomes undefined, which the callers treat like 2003.
-            if (HostVersion.IndexOf("15") > -1) VersionOffice = enumVersionOffice.v2013;
+            // The major version, the start of HostVersion, decides: "11.0.5614" is 2003. A
+            // version that matches none becomes undefined, which the callers treat like 2003.
+            if (HostVersion.StartsWith("15")) VersionOffice = enumVersionOffice.v2013;
             else
-            if (HostVersion.IndexOf("14") > -1) VersionOffice = enumVersionOffice.v2010;
+            if (HostVersion.StartsWith("14")) VersionOffice = enumVersionOffice.v2010;
             else
-            if (HostVersion.IndexOf("12") > -1) VersionOffice = enumVersionOffice.v2007;
+            if (HostVersion.StartsWith("12")) VersionOffice = enumVersionOffice.v2007;
             else
-            if (HostVersion.IndexOf("11") > -1) VersionOffice = enumVersionOffice.v2003;
+            if (HostVersion.StartsWith("11")) VersionOffice = enumVersionOffice.v2003;
             else VersionOffice = enumVersionOffice.undefined;
         }
 

@@ -48,12 +48,12 @@ namespace Office2003
                     // must stay.
                     thisApp.FilePrintSetup(printerName);
                     LogFile.Log("Printing document..", true);
-                    // Prints one copy; any failure in setup or printing is swallowed without
-                    // logging.
+                    // Prints one copy; any failure in setup or printing is logged.
                     thisApp.FilePrint(missing, missing, missing, missing, 1, missing, missing, missing, missing, missing, false);
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
+                    LogFile.LogException(ex);
                 }
             }
         }

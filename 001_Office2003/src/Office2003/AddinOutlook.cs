@@ -146,8 +146,6 @@ namespace Office2003
         /// </summary>
         private void HandleSelection(List<object> selection)
         {
-            // Stored so the submit handler can later save the same mails.
-            _currentSelection = selection;
             if (WaitingControl.isLoading)//if the recipients are loading, show waiting control
             {
                 _dialog.SetDefaultLoadingText();
@@ -170,6 +168,9 @@ namespace Office2003
                 openDialog.BringToFront();
                 return;
             }
+            // Stored so the submit handler can later save the same mails; a click that only
+            // brings an open dialog forward keeps that dialog's mails.
+            _currentSelection = selection;
             // An empty selection still starts the fax client, with no arguments.
             if (selection.Count == 0)
             {
@@ -193,7 +194,11 @@ namespace Office2003
 
             var attachmentsList = new List<Attachment>();
             // A false result stops here before the dialog is shown.
-            if(!OutlookAddinHelper.AddAttachmentsToList(attachmentsList,selection)) return;
+            if(!OutlookAddinHelper.AddAttachmentsToList(attachmentsList,selection))
+            {
+                sendFaxWizard.Dispose();
+                return;
+            }
             // With attachments the user first picks files; without any the wizard goes straight to
             // picking recipients.
             if (attachmentsList.Count != 0)

@@ -42,17 +42,17 @@ namespace Office2003
                     currentDefaultPrinter = thisApp.ActivePresentation.PrintOptions.ActivePrinter;
                     thisApp.ActivePresentation.PrintOptions.ActivePrinter = printerName;
                     // Prints one copy; -1 for the from/to pages is the value passed here, and the
-                    // catch below ignores any error.
+                    // catch below logs any error.
                     thisApp.ActivePresentation.PrintOut(-1, -1, "", 1, MsoTriState.msoTriStateMixed);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    LogFile.LogException(ex);
                 }
                 finally
                 {
-                    // The restore test reads the application's ActivePrinter, while the value
-                    // saved earlier came from the presentation's PrintOptions.
-                    if (!string.IsNullOrEmpty(currentDefaultPrinter) && !GetProperty<string>(app, "ActivePrinter").Equals(currentDefaultPrinter))
+                    // The presentation's printer is restored to the one saved from it.
+                    if (!string.IsNullOrEmpty(currentDefaultPrinter) && !thisApp.ActivePresentation.PrintOptions.ActivePrinter.Equals(currentDefaultPrinter))
                     {
                         thisApp.ActivePresentation.PrintOptions.ActivePrinter = currentDefaultPrinter;
                     }

@@ -54,11 +54,12 @@ namespace OfficeIntegrations
             {
                 a.SaveAsFile(path);
                 // A path is added only after a successful save and never twice; a failed save is
-                // skipped without logging.
+                // logged and skipped.
                 if (!_currentFilesList.Contains(path)) _currentFilesList.Add(path);
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                LogFile.LogException(ex);
             }
         }
 
@@ -103,14 +104,16 @@ namespace OfficeIntegrations
 
                         SaveEmail(html, ((_MailItem) mail).Subject ?? ("email_from_" + ((_MailItem) mail).SenderEmailAddress));
                     }
-                    catch (System.Exception)
+                    catch (System.Exception ex)
                     {
+                        LogFile.LogException(ex);
                     }
                 } else if (item is MeetingItem)
                 {
                     MeetingItem meeting = item as MeetingItem;
 
                     string path = Path.Combine(_temporarySavedItemsPath, RemoveInvalidCharackters(((_MeetingItem) meeting).Subject ?? ("email_from_" + ((_MeetingItem) meeting).SenderEmailAddress)) + ".html");
+                    if (_currentFilesList.Contains(path)) path = Common.FileExist(path);
                     ((_MeetingItem) meeting).SaveAs(path, OlSaveAsType.olHTML);
                     try
                     {
@@ -140,6 +143,8 @@ namespace OfficeIntegrations
                 filename = RemoveInvalidCharackters(filename);
                 filename = filename.Replace("[", "").Replace("]", "");
                 string filepath = Path.Combine(_temporarySavedItemsPath, filename + ".html");
+                // A second mail with the same subject gets a numbered file of its own.
+                if (_currentFilesList.Contains(filepath)) filepath = Common.FileExist(filepath);
                 File.WriteAllText(filepath, html, Encoding.UTF8);
                 _currentFilesList.Add(filepath);
             }

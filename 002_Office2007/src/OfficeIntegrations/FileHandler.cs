@@ -116,6 +116,8 @@ namespace OfficeIntegrations
                    
 
                     string path = Path.Combine(_temporarySavedItemsPath, RemoveInvalidCharackters((meeting.Subject ?? "email_from_" + meeting.SenderEmailAddress)) + ".html");
+                    if (_tmpItemsList.Contains(path))
+                        path = Common.FileExist(path);
 
                     // Outlook writes the meeting HTML, which is then read back as windows-1252 and
                     // rewritten as UTF-8 with the margin style.
@@ -149,6 +151,9 @@ namespace OfficeIntegrations
                 filename = filename.Replace("[", "").Replace("]", "");
 
                 string path = Path.Combine(_temporarySavedItemsPath, filename + ".html");
+                // A second mail with the same subject gets a numbered file of its own.
+                if (_tmpItemsList.Contains(path))
+                    path = Common.FileExist(path);
                 File.WriteAllText(path, html, Encoding.UTF8);
                 _tmpItemsList.Add(path);
             }

@@ -32,7 +32,8 @@ namespace OfficeIntegrations
                 if (regKey != null)
                 {
                     //default value
-                    return (string)regKey.GetValue("InstallDirClient", "");
+                    using (regKey)
+                        return (string)regKey.GetValue("InstallDirClient", "");
                 }
                 return "";
             }
@@ -150,9 +151,8 @@ namespace OfficeIntegrations
             else if (path.LastIndexOf(".html") > 0)
                 ext = ".html";
 
-            // Replace removes every occurrence of the extension text, not just the last one, so a
-            // folder or name that contains ".pdf" earlier in the path is changed as well.
-            string sPath = ext.Length > 0 ? path.Replace(ext, "") : path;
+            // Only the last occurrence of the extension text, the extension itself, is taken off.
+            string sPath = ext.Length > 0 ? path.Remove(path.LastIndexOf(ext), ext.Length) : path;
             String filePath = path;
             while (File.Exists(filePath))
             {

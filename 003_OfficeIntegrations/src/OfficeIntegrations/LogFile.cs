@@ -135,9 +135,11 @@ namespace OfficeIntegrations
 
             foreach (var propInfo in t.GetProperties())
             {
+                // Indexers take arguments and have no single value to trace.
+                if (propInfo.GetIndexParameters().Length > 0)
+                    continue;
                 logMessage += "[Name] " + propInfo.Name;
-                // Property getters that throw, or indexed properties, raise here, outside the
-                // logger's own catch.
+                // Property getters that throw raise here, outside the logger's own catch.
                 logMessage += " [Value] " + propInfo.GetValue(o, null) + Environment.NewLine;
             }
 

@@ -120,16 +120,16 @@ namespace Office2007.OutlookDialogs.Dialogs
                     break;
                 }
             }
-            // The index being unchecked is dropped from the saved set so it is not checked again
-            // when the list is restored.
+            // The index being unchecked is dropped from the saved set, after "email only" has
+            // saved it, so it is not checked again when the list is restored.
             if (!flag && !this.rbEmail.Checked && e.NewValue == CheckState.Unchecked)
             {
+                this.rbEmail.Checked = true;
+
                 if (this._previouslyCheckedIndices.Contains(e.Index))
                 {
                     this._previouslyCheckedIndices.Remove(e.Index);
                 }
-
-                this.rbEmail.Checked = true;
             }
             else
             {

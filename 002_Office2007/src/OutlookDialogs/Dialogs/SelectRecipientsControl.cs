@@ -295,9 +295,6 @@ namespace Office2007.OutlookDialogs.Dialogs
                 {
                     this.CallBeginEndUpdate();
                 }
-                // Clearing _searcher releases the wait loop in SubmitSearch, which aborted this
-                // thread.
-                lock (_searcher) { this._searcher = null; }
                 // ResetAbort cancels the pending abort, so the thread can leave through this
                 // return instead of rethrowing at the end of the catch block.
                 Thread.ResetAbort();
@@ -316,8 +313,13 @@ namespace Office2007.OutlookDialogs.Dialogs
                     this.CallBeginEndUpdate();
                 }
             }
-            // Clearing _searcher signals SubmitSearch that a new search may start.
-            lock (_searcher) { this._searcher = null; }
+            finally
+            {
+                // Clearing _searcher on every way out, an early return and an abort too, signals
+                // SubmitSearch, whose wait loop may have aborted this thread, that a new search
+                // may start.
+                lock (_searcher) { this._searcher = null; }
+            }
             LogFile.Log("Searcher terminated", true);
         }
 
@@ -425,7 +427,7 @@ namespace Office2007.OutlookDialogs.Dialogs
         /// <param name="e"></param>
         private void SubmitSearch(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode != Keys.Tab || e.KeyCode != Keys.Return)
+            if (e.KeyCode != Keys.Tab && e.KeyCode != Keys.Return)
             {
                 // Text shorter than 6 characters has lost part of its padding and is padded again.
                 if (tbSearch.Text.Length < 6)
@@ -461,8 +463,8 @@ namespace Office2007.OutlookDialogs.Dialogs
                             if (_searcher != null)
                                 _searcher.Abort();
                             // This loop ends only when the searcher sets _searcher back to null on
-                            // its way out. Both exit paths in FindMatchingItems do that; a new
-                            // exit path that skips it would hang the UI thread here.
+                            // its way out, which the finally of FindMatchingItems does on every
+                            // exit path.
                             while (_searcher != null)
                             {
                                 LogFile.Log("Sleeping 10ms", true);

@@ -90,9 +90,9 @@ namespace Office2007.OutlookDialogs.Helper
             if (_scanner != null)
             {
                 // Waits up to 500 ms for the scan loop to see the abort flag, and aborts the
-                // thread only if it is still running after that.
+                // thread only if it is still alive after that.
                 _scanner.Join(500);
-                if (_scanner.ThreadState == ThreadState.Running)
+                if (_scanner.IsAlive)
                 { _scanner.Abort(); }
             }
 
@@ -103,8 +103,9 @@ namespace Office2007.OutlookDialogs.Helper
             try
             {
                 // A null argument keeps the folder from the constructor or from the previous
-                // start.
+                // start. A stop that found no scan running leaves no abort for this one.
                 _contactFolders = foldersToScan ?? _contactFolders;
+                _abortScanning = false;
 
                 _scanner = new Thread(Scan);
                 // As a background thread, the scan does not keep the process alive on shutdown.
@@ -121,8 +122,7 @@ namespace Office2007.OutlookDialogs.Helper
         {
             try
             {
-                // Set before the null check, so a null folder returns with Scanning left true and
-                // FoldersScanned unchanged.
+                // Set before the null check; a null folder returns with FoldersScanned unchanged.
                 _scanning = true;
                 if (_contactFolders == null) return;
                 _foldersScanned = false;
@@ -145,9 +145,10 @@ namespace Office2007.OutlookDialogs.Helper
                     _foldersScanned = true;
                     _rescanFolders = false;
                 }
-                _scanning = false;
             }
             catch (Exception ex) { LogFile.LogException(ex); }
+            // Reset on every way out, the early return and an error too.
+            finally { _scanning = false; }
         }
 
         /// <summary>

@@ -19,8 +19,8 @@ namespace Office2007.OutlookDialogs.Helper {
             try {
                 System.Version version = new System.Version(olApp.Version);
                 // Only major versions 12 and 14 read the accounts through late binding. Every
-                // other version falls through and returns an empty string, even though the
-                // CurrentUser address was read above.
+                // other version, or no account with an SMTP address, gives the CurrentUser address
+                // read above.
                 if ((version.Major == 14) || (version.Major == 12)) {
                     NameSpace ns = olApp.Session;
                     object accounts = ns.GetType().InvokeMember(
@@ -65,7 +65,7 @@ namespace Office2007.OutlookDialogs.Helper {
             } catch (System.Exception ex) {
                 OfficeIntegrations.LogFile.LogException(ex);
             }
-            return string.Empty;
+            return username;
         }
 
         public static List<object> GetCurrentSelectionAsList(Selection sel) {

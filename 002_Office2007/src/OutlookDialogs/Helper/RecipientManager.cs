@@ -123,10 +123,9 @@ namespace Office2007.OutlookDialogs.Helper
             }
             try
             {
-                // True only when exactly one entry has this ID, so two entries with the same ID
-                // give false. A null Value throws here; the exception is logged and the result is
-                // false.
-                if (_recipients.Where(kvpAir => kvpAir.Value.Tag != null && kvpAir.Value.Tag.ToString().Equals(id)).Count() == 1)
+                // True when any entry has this ID; a contact with two fax numbers has two. A null
+                // Value throws here; the exception is logged and the result is false.
+                if (_recipients.Where(kvpAir => kvpAir.Value.Tag != null && kvpAir.Value.Tag.ToString().Equals(id)).Count() >= 1)
                 {
                     return true;
                 }
