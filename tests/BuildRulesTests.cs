@@ -60,7 +60,12 @@ namespace DorroLor.Tests
             CallParamAssociativeArray assoc = new CallParamAssociativeArray();
             assoc.Add("fax", "+49 30");
             assoc.Add("name", "Ann");
-            Assert.Equal("contact_data[fax]=%2B49%2030&contact_data[name]=Ann&", assoc.GetRequestString("contact_data"));
+            assoc.Add("hidden", true);
+            assoc.Add("none", null);
+            Assert.Equal("contact_data[fax]=%2B49%2030&contact_data[hidden]=1&contact_data[name]=Ann&", assoc.GetRequestString("contact_data"));
+            CallParamArrayOfAssocArrays rows = new CallParamArrayOfAssocArrays { new System.Collections.Generic.SortedList<string, object> { { "Recipient", "Bob" }, { "Company", null } } };
+            Assert.Equal(new[] { "Bob" }, rows.GetValues());
+            Assert.Equal("r[0][Recipient]=Bob&", rows.GetRequestString("r"));
         }
     }
 }

@@ -14,8 +14,11 @@ namespace DorroLor.Tests
     [Collection("service")]
     public class FaxServiceTests
     {
+        private readonly ServiceFixture service;
+
         public FaxServiceTests(ServiceFixture service)
         {
+            this.service = service;
             LanguageConstStrings.Load("en");
         }
 
@@ -35,6 +38,7 @@ namespace DorroLor.Tests
             DorroLorUser user = DorroLorUser.LogIn(email, "secret");
             Assert.Equal("Test " + email, user.Name);
             Assert.Equal("none", user.Plan);
+            Assert.True(user.SeeCredit && user.BuyCredit);
         }
 
         [Fact]
@@ -89,6 +93,66 @@ namespace DorroLor.Tests
 
             DorroLorUser.LogIn(bob, "secret");
             Assert.Equal(bobInbox + 1, FaxHistoryApi.ListInboxFaxes(1, 100).GetList("InboxFaxes").Count);
+
+            ApiClient.Init("test-app", "test-secret", "http://127.0.0.1:1/");
+            try
+            {
+                Assert.Equal("The fax could not be sent.", FaxJob.Current.Send());
+            }
+            finally
+            {
+                ApiClient.Init("test-app", "test-secret", service.Url);
+            }
+        }
+
+        [Fact]
+        public void ACoverPreviewOfAnotherSizeThanItsOwnIsNotKept()
+        {
+            SignUp(Guid.NewGuid().ToString("N") + "@example.com");
+            Cover cover = new Cover(new System.Collections.Generic.Dictionary<string, string> { { "Title", "Plain" }, { "PreviewId", "cover-1-preview" }, { "TemplateId", "template-1" },
+                { "ThumbId", "" }, { "Id", "cover-1" }, { "PreviewSize", "1" }, { "PreviewContentMd5", "" }, { "Preview", "" } });
+            Assert.Equal("The downloaded file does not have the expected size.", cover.GetPreview());
+            Assert.Equal("", cover.Preview);
+        }
+
+        /// <summary>A service that creates jobs but answers every recipient with no_fax.</summary>
+        [Fact]
+        public void ARecipientAnsweredWithNoFaxIsTriedOnNewJobsFiftyTimesAtMost()
+        {
+            int port = new Uri(service.Url).Port + 2;
+            System.Net.HttpListener listener = new System.Net.HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            int adds = 0;
+            new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        System.Net.HttpListenerContext context = listener.GetContext();
+                        bool add = context.Request.Url.AbsolutePath.EndsWith("AddRecipient");
+                        if (add) adds++;
+                        byte[] reply = System.Text.Encoding.UTF8.GetBytes(add ? "<response><result><code>no_fax</code><message>No fax</message><type>error</type></result></response>"
+                            : "<response><result><code>success</code></result><FaxContainer uuid=\"job\"/></response>");
+                        context.Response.OutputStream.Write(reply, 0, reply.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+            ApiClient.Init("test-app", "test-secret", "http://127.0.0.1:" + port + "/");
+            try
+            {
+                FaxJob.Create();
+                Assert.Equal("No fax", FaxJob.Current.AddRecipient(new FaxRecipient("+49 30 555000", "Bob", enumRecipientType.none), VersionOS.Create()));
+                Assert.Equal(50, adds);
+            }
+            finally
+            {
+                listener.Stop();
+                ApiClient.Init("test-app", "test-secret", service.Url);
+            }
         }
     }
 }

@@ -73,13 +73,22 @@ namespace DorroLor.Tests
             return outlook;
         }
 
-        [Fact]
-        public void AMailWithOneOfItsAttachmentsGoesToTwoTickedRecipients()
+        /// <summary>Outlook 2003 and 2010: two mails of one subject, then another mail selected while the wizard is open.</summary>
+        [Theory]
+        [InlineData("11.0")]
+        [InlineData("14.0")]
+        public void AMailWithOneOfItsAttachmentsGoesToTwoTickedRecipients(string version)
         {
             byte[] pdf = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "../../../../stubs/FaxService/data/files/demo-fax-1"));
             MailItem mail = new MailItem("Order " + Guid.NewGuid().ToString("N"), "bob@example.com", "<p>Please fax the order.</p>", new Attachment("order.pdf", pdf), new Attachment("terms.pdf", pdf));
-            SendFax(Load("Outlook", "14.0", Outlook(c => new object[] { mail })));
+            MailItem reply = new MailItem(mail.Subject, "ann@example.com", "<p>Done.</p>");
+            Microsoft.Office.Interop.Outlook.Application outlook = Outlook(c => new object[] { mail, reply });
+            AddinModule module = Load("Outlook", version, outlook);
+            SendFax(module);
             Form wizard = System.Windows.Forms.Application.OpenForms.Cast<Form>().Last();
+            outlook.Explorer.Selected.Clear();
+            outlook.Explorer.Selected.Add(new MailItem("Other", "cy@example.com", "<p>Other.</p>"));
+            SendFax(module);
             Find<ListView>(wizard, "lwAttachments").Items[1].Checked = false;
             Assert.True(Find<RadioButton>(wizard, "rbAttachments").Checked);
             Find<RadioButton>(wizard, "rbEmailAndAttachment").Checked = true;
@@ -92,7 +101,7 @@ namespace DorroLor.Tests
             string[] args = ClientArgs();
             Assert.Equal(new[] { "recipient=+44 20 71234567;Ben London", "recipient=+49 30 555100;Ann Berlin" }, args.Where(a => a.StartsWith("recipient=")).OrderBy(a => a));
             string[] files = args.Where(a => a.StartsWith("file=")).Select(a => Path.GetFileName(a.Replace('\\', '/'))).ToArray();
-            Assert.Equal(new[] { mail.Subject + ".html", "order.pdf" }, files.OrderBy(f => f));
+            Assert.Equal(new[] { mail.Subject + ".html", mail.Subject + "0.html", "order.pdf" }, files.OrderBy(f => f));
         }
 
         [Fact]
@@ -134,6 +143,7 @@ namespace DorroLor.Tests
         {
             Assert.IsType<office::Office2007.AddinWord>(Field(Load("Word", "14.0.4760", new Microsoft.Office.Interop.Word.Application()), "_currentAddin"));
             Assert.IsType<office::Office2003.AddinWord>(Field(Load("Word", "11.0", new Microsoft.Office.Interop.Word.Application()), "_currentAddin"));
+            Assert.IsType<office::Office2003.AddinWord>(Field(Load("Word", "11.0.5614", new Microsoft.Office.Interop.Word.Application()), "_currentAddin"));
             Assert.IsType<office::Office2007.AddinMSProject>(Field(Load("Microsoft Project", "12.0", new Microsoft.Office.Interop.MSProject.Application()), "_currentAddin"));
             AddinModule powerPoint = Load("PowerPoint", "15.0", new Microsoft.Office.Interop.PowerPoint.Application());
             Assert.IsType<office::Office2007.AddinPowerPoint>(Field(powerPoint, "_currentAddin"));
@@ -164,12 +174,17 @@ namespace DorroLor.Tests
         }
 
         [Fact]
-        public void Word2003PrintsToTheFaxPrinterAndRestoresThePrinter()
+        public void Word2003AndPowerPoint2003PrintToTheFaxPrinterAndRestoreThePrinter()
         {
             Microsoft.Office.Interop.Word.Application word = new Microsoft.Office.Interop.Word.Application { Document = new Microsoft.Office.Interop.Word.Document(Text("letter 2003.txt")) };
             SendFax(Load("Word", "11.0", word));
             Assert.Equal(new[] { "DorroLor" }, word.Document.Printed);
             Assert.Equal("Default", word.ActivePrinter);
+
+            Microsoft.Office.Interop.PowerPoint.Application powerPoint = new Microsoft.Office.Interop.PowerPoint.Application { Document = new Microsoft.Office.Interop.PowerPoint.Presentation(Text("slides 2003.txt")) };
+            SendFax(Load("PowerPoint", "11.0", powerPoint));
+            Assert.Equal(new[] { "DorroLor" }, powerPoint.ActivePresentation.Printed);
+            Assert.Equal("Default", powerPoint.ActivePresentation.PrintOptions.ActivePrinter);
         }
     }
 }

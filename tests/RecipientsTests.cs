@@ -60,6 +60,17 @@ namespace DorroLor.Tests
         }
 
         [Fact]
+        public void ALocalContactIsSavedAndLoadedAgain()
+        {
+            Contacts.Current.ListSavedContacts.Add(new Contact("", "+49 30 4444444", "Local"));
+            Contacts.Current.SaveContacts();
+            string file = frmContainer.PathDir + "\\Contacts_" + DorroLorUser.CurrentUser.Username + ".xml";
+            WaitFor(() => { try { return System.IO.File.ReadAllText(file).Contains("Local") && System.IO.File.ReadAllText(file).Contains("</Options>"); } catch (System.IO.IOException) { return false; } });
+            Assert.True(Contacts.Current.GetSavedContacts());
+            Assert.Contains(Contacts.Current.ListSavedContacts, c => c.Name == "Local" && c.Uuid == "");
+        }
+
+        [Fact]
         public void CancelStopsAfterTheDeletionInProgress()
         {
             ucMainMenu menu = OpenRecipients();

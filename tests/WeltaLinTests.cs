@@ -43,7 +43,7 @@ namespace DorroLor.Tests
         }
 
         /// <summary>Answers each request with a success reply and keeps what was sent.</summary>
-        private string Serve(Action call)
+        private string Serve(Action call, string cacheControl = null)
         {
             int port = new Uri(service.Url).Port + 1;
             HttpListener listener = new HttpListener();
@@ -55,6 +55,8 @@ namespace DorroLor.Tests
                 HttpListenerContext context = listener.GetContext();
                 received = context.Request.Url.AbsolutePath + "\n" + context.Request.ContentType + "\n" + new StreamReader(context.Request.InputStream).ReadToEnd();
                 byte[] reply = Encoding.UTF8.GetBytes("<response><result><code>success</code></result></response>");
+                if (cacheControl != null)
+                    context.Response.Headers.Add("Cache-Control", cacheControl);
                 context.Response.OutputStream.Write(reply, 0, reply.Length);
                 context.Response.Close();
             });
@@ -103,15 +105,28 @@ namespace DorroLor.Tests
         }
 
         [Fact]
+        public void AReplyIsKeptForTheMaxAgeOfItsCacheControl()
+        {
+            var data = new SortedDictionary<string, object> { { "id", Guid.NewGuid().ToString("N") } };
+            Serve(() => ApiClient.StaticApiCall("Common/ListCountries", data, true), "public, max-age=600");
+            // the stand-in service would answer with its countries: the cache answers with the reply served
+            Assert.Null(ApiClient.StaticApiCall("Common/ListCountries", data, true)["CountryList"]);
+        }
+
+        [Fact]
         public void NoAnswerGivesNull()
         {
-            ApiClient.Init("test-app", "test-secret", "http://127.0.0.1:1/");
+            string tmp = Environment.GetEnvironmentVariable("TMP");
+            // the caches find the temporary folder where TMP is not set, too
+            Environment.SetEnvironmentVariable("TMP", null);
             try
             {
+                ApiClient.Init("test-app", "test-secret", "http://127.0.0.1:1/");
                 Assert.Null(ApiClient.StaticApiCall("Common/ListVersions", new SortedDictionary<string, object>(), false));
             }
             finally
             {
+                Environment.SetEnvironmentVariable("TMP", tmp);
                 ApiClient.Init("test-app", "test-secret", service.Url);
             }
         }

@@ -180,7 +180,6 @@ namespace Microsoft.Office.Interop.PowerPoint
     {
         public Application() { Name = "Microsoft PowerPoint"; }
         public Presentation ActivePresentation { get { return (Presentation)Document; } }
-        public new string ActivePrinter { get { return ActivePresentation.PrintOptions.ActivePrinter; } }
     }
 }
 
