@@ -70,7 +70,7 @@ namespace fax.Classes.Fax
                     AppUtility.SendErrorMessage(errorMessage, "");
                     return false;
                 }
-                AppUtility.SendErrorMessage(errorMessage + "error: " + result.ErrorMessage + "\n", "");
+                AppUtility.SendErrorMessage(file + function + valueName + "cause: " + result.ErrorMessage + "\n" + line, "");
                 return false;
             }
             // The server's formatted number replaces FaxNumber whenever one is returned, even when
