@@ -272,16 +272,14 @@ namespace OfficeIntegrations
         {
             if (_app == "") return;
 
-            RegistryKey rkFax = null;
-
-            rkFax = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\EvleBex\Fax\OfficeIntegrations", RegistryKeyPermissionCheck.ReadWriteSubTree);
+            RegistryKey rkFax = Registry.CurrentUser.OpenSubKey(@"Software\EvleBex\Fax\OfficeIntegrations", RegistryKeyPermissionCheck.ReadWriteSubTree);
 
             // When the key is missing it is created. If creation fails or returns null the method
             // returns quietly, so a click still proceeds without the registry values.
             if (rkFax == null)
                 try
                 {
-                    rkFax = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\EvleBex\Fax\OfficeIntegrations", RegistryKeyPermissionCheck.ReadWriteSubTree);
+                    rkFax = Registry.CurrentUser.CreateSubKey(@"Software\EvleBex\Fax\OfficeIntegrations", RegistryKeyPermissionCheck.ReadWriteSubTree);
                     if (rkFax == null) throw new Exception();
                 }
                 catch { return; }
