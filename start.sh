@@ -8,7 +8,7 @@ PORT=${PORT:-8089}
 DATA=${DATA:-/tmp/dorrolor-data}
 export MONO_IOMAP=all TMP=${TMP:-/tmp} PATH="$PWD/stubs/Browser:$PATH"
 dotnet build DorroLor.sln -v q -nologo > /dev/null
-BIN=004_fax/bin/Debug/net48
+BIN=fax/bin/Debug/net48
 sed -i "s|<appSettings>.*</appSettings>|<appSettings><add key=\"ApiUrl\" value=\"http://127.0.0.1:$PORT/\" /><add key=\"GeoLocationUrl\" value=\"http://127.0.0.1:$PORT/xml/\" /></appSettings>|; s|<appSettings */>|<appSettings></appSettings>|" $BIN/fax.exe.config
 if ! (exec 3<>/dev/tcp/127.0.0.1/$PORT) 2>/dev/null; then
   mono stubs/FaxService/bin/Debug/net48/FaxService.exe $PORT "$DATA" &

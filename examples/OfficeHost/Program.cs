@@ -24,7 +24,7 @@ static class Program
     {
         // Office runs with Windows' environment, where APPDATA is always set
         Environment.SetEnvironmentVariable("APPDATA", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
-        string faxDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../004_fax/bin/Debug/net48"));
+        string faxDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../fax/bin/Debug/net48"));
         Registry.CurrentUser.CreateSubKey(@"Software\EvleBex\Fax").SetValue("InstallDirClient", faxDir);
 
         AddinModule module = new AddinModule { HostName = args[0], HostVersion = args[1], HostApplication = Host(args[0], args[1], args[2]) };
