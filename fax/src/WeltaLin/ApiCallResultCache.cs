@@ -39,11 +39,11 @@ namespace WeltaLin
                 var pair = cacheControl.Split(new[] { "max-age=" }, StringSplitOptions.RemoveEmptyEntries);
                 if (pair.Length > 0)
                 {
-                    double expires1;
+                    double maxAge;
                     // The seconds follow "max-age=" up to the next directive, e.g. "public, max-age=600, private".
-                    if (Double.TryParse(pair[pair.Length - 1].Split(',')[0], out expires1))
+                    if (Double.TryParse(pair[pair.Length - 1].Split(',')[0], out maxAge))
                     {
-                        expirationDate = DateTime.Now.AddSeconds(expires1);
+                        expirationDate = DateTime.Now.AddSeconds(maxAge);
                         return true;
                     }
                 }

@@ -107,8 +107,8 @@ namespace fax
             {
                 if (otherProc.Id != currentProc.Id)
                 {
-                    String po = GetProcessOwner(otherProc.Id);
-                    if (po == userName)
+                    String processOwner = GetProcessOwner(otherProc.Id);
+                    if (processOwner == userName)
                     {
                         // With no arguments there is nothing to forward, so the user is only told
                         // another instance exists.
@@ -247,8 +247,8 @@ namespace fax
             }
             else
             {
-                ucMainMenu mm = frmContainer.CurrentPage as ucMainMenu;
-                mm.FaxCmd_OnAppendFax(recipientsCmd, filesCmd);
+                ucMainMenu mainMenu = frmContainer.CurrentPage as ucMainMenu;
+                mainMenu.FaxCmd_OnAppendFax(recipientsCmd, filesCmd);
             }
 
         }

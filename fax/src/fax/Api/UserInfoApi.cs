@@ -35,23 +35,24 @@ namespace fax.Api
                 // marker must sit between the first "<code>" and the first "</code>". For example
                 // "<code>user_email_already_exist</code>" matches, but the marker appearing only
                 // in a message outside the code element does not.
-                int ii = res.IndexOf("<code>");
-                int ee = res.IndexOf("</code>");
-                int xx = res.IndexOf("user_email_already_exist");
-                // A missing "<code>" gives ii = -1 and fails the ii >= 0 test. A missing marker
-                // gives xx = -1 and fails ii < xx. Either way the server's own message is used.
-                if (ii >= 0 && ii < xx && xx < ee)
+                int codeBegin = res.IndexOf("<code>");
+                int codeEnd = res.IndexOf("</code>");
+                int markerIndex = res.IndexOf("user_email_already_exist");
+                // A missing "<code>" gives codeBegin = -1 and fails the codeBegin >= 0 test. A
+                // missing marker gives markerIndex = -1 and fails codeBegin < markerIndex. Either
+                // way the server's own message is used.
+                if (codeBegin >= 0 && codeBegin < markerIndex && markerIndex < codeEnd)
                 {
-                    string mm = LanguageConstStrings.Current["ERR_USER_EMAIL_ALREADY_EXIST"];
+                    string localizedMessage = LanguageConstStrings.Current["ERR_USER_EMAIL_ALREADY_EXIST"];
                     // An empty localized string means no translation exists, so the server text is
                     // shown instead.
-                    if (mm == "")
+                    if (localizedMessage == "")
                     {
                         return result.ErrorMessage;
                     }
                     else
                     {
-                        return mm;
+                        return localizedMessage;
                     }
 
                 }

@@ -71,8 +71,8 @@ namespace fax.Ui
                     if (pathOfficeInstallDir == "")
                         return "";
 
-                    var asmb = System.Reflection.Assembly.LoadFile(pathOfficeInstallDir + @"\OfficeIntegrations.dll");
-                    return asmb.GetName().Version.ToString();
+                    var assembly = System.Reflection.Assembly.LoadFile(pathOfficeInstallDir + @"\OfficeIntegrations.dll");
+                    return assembly.GetName().Version.ToString();
                 }
                 catch
                 {
@@ -156,8 +156,8 @@ namespace fax.Ui
 
         void frmContainer_Load(object sender, EventArgs e)
         {
-            var constmwmr = ConstantManager.GetInstance();
-            if (constmwmr.GetDefaultStrings())
+            var constantManager = ConstantManager.GetInstance();
+            if (constantManager.GetDefaultStrings())
             {
                 StartLoading(TypeUcLoading.Start);
             }
@@ -204,8 +204,8 @@ namespace fax.Ui
                         Invoke(closeForm);
                         break;
                     case 1:
-                        int result2 = CheckVersionOffice();
-                        if (result2 == -1)
+                        int officeResult = CheckVersionOffice();
+                        if (officeResult == -1)
                         {
                             DelegateLoad closeOnOffice = delegate()
                             {
@@ -213,7 +213,7 @@ namespace fax.Ui
                             };
                             Invoke(closeOnOffice);
                         }
-                        else if (result2 == 1)
+                        else if (officeResult == 1)
                         {
                             StopLoading();
                             AppendControl(new ucLogin(culture));

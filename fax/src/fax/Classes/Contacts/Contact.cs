@@ -200,16 +200,16 @@ namespace fax.Classes.Contacts
                 .ToArray();
             if (contacts != null && contacts.Length > 0)
             {
-                var contac = contacts.Where(item =>
+                var sameName = contacts.Where(item =>
                         item.FaxNumber.Replace(" ", "").Replace("+", "") ==
                         faxNumber.Replace(" ", "").Replace("+", "") &&
                         item.Name.Trim() == name.Trim())
                     .ToArray();
-                if (contac != null && contac.Length > 0)
+                if (sameName != null && sameName.Length > 0)
                 {
                     // Released here because this early return skips the finally below.
                     ContactsAcessDownload.Release();
-                    return contac[0];
+                    return sameName[0];
                 }
                 var result = contacts[0];
                 result.Name = name.Trim();

@@ -379,11 +379,11 @@ namespace fax.Classes.Fax
                 // method create a new job and retry the recipient on it. The counter is handed on
                 // to each new job and caps this at 49 retries.
                 string str = addResult.ResponseData.XmlResponse.InnerXml;
-                int inx = str.IndexOf("<code>");
-                int linx = str.IndexOf("</code>");
+                int codeBegin = str.IndexOf("<code>");
+                int codeEnd = str.IndexOf("</code>");
                 int noFaxInx = str.IndexOf("no_fax");
-                if (inx >= 0 && inx < noFaxInx
-                    && noFaxInx < linx)
+                if (codeBegin >= 0 && codeBegin < noFaxInx
+                    && noFaxInx < codeEnd)
                 {
                     if (++countAddRecipient < 50)
                     {

@@ -74,16 +74,16 @@ namespace fax.Ui.Controls
 			SizeF sz = e.Graphics.MeasureString( Text, this.Font );
 			
 			//calculate the position of the image
-			int imgystart = (this.ClientRectangle.Width - 27) / 2;
+			int imgxstart = (this.ClientRectangle.Width - 27) / 2;
 			// calculate text height of 2 line
-			int imgxstart = 0;
+			int imgystart = 0;
 
-			// imgystart is used as the x position and imgxstart as the y position. Example: Height
-			// 80 with a 13-pixel line that fits gives (80 - 24 - 13) / 2 + 2 = 23.
+			// Example: Height 80 with a 13-pixel line that fits gives imgystart (80 - 24 - 13) / 2 + 2
+			// = 23.
 			if( this.Width - 20 > (int)sz.Width )
-			{ imgxstart = (int)((this.Height - 24 - sz.Height)/2) + 2; }
+			{ imgystart = (int)((this.Height - 24 - sz.Height)/2) + 2; }
 			else
-			{ imgxstart = (int)((this.Height - 24 - (sz.Height * 2))/2) + 2; }
+			{ imgystart = (int)((this.Height - 24 - (sz.Height * 2))/2) + 2; }
 
 			StringFormat stringFormat = new StringFormat();
 			stringFormat.Alignment = StringAlignment.Center;
@@ -110,25 +110,25 @@ namespace fax.Ui.Controls
 					case _States.Normal:
 						// draw image
 						if( img != null )
-						{ e.Graphics.DrawImage( img, imgystart, imgxstart, 27, 24 ); }
+						{ e.Graphics.DrawImage( img, imgxstart, imgystart, 27, 24 ); }
 						// draw text itself.
-						e.Graphics.DrawString( Text, Font, SystemBrushes.FromSystemColor(this.ForeColor), new Rectangle(10, imgxstart + 24 + 1, this.Width - 20, (int)sz.Height * 2 ), stringFormat );
+						e.Graphics.DrawString( Text, Font, SystemBrushes.FromSystemColor(this.ForeColor), new Rectangle(10, imgystart + 24 + 1, this.Width - 20, (int)sz.Height * 2 ), stringFormat );
 						break;
 					case _States.MouseOver:
 						// draw image
 						if( img != null )
-						{ e.Graphics.DrawImage( img, imgystart, imgxstart, 27, 24 ); }
+						{ e.Graphics.DrawImage( img, imgxstart, imgystart, 27, 24 ); }
 						// draw text itself.
-						e.Graphics.DrawString( Text, Font, SystemBrushes.FromSystemColor(this.ForeColor), new Rectangle(10, imgxstart + 24 + 1, this.Width - 20, (int)sz.Height * 2 ), stringFormat );
+						e.Graphics.DrawString( Text, Font, SystemBrushes.FromSystemColor(this.ForeColor), new Rectangle(10, imgystart + 24 + 1, this.Width - 20, (int)sz.Height * 2 ), stringFormat );
 						Cursor = Cursors.Hand;
 						break;
 					// The pressed look moves the image and the text one pixel right and down.
 					case _States.Clicked:
 						// draw image
 						if( img != null )
-						{ e.Graphics.DrawImage( img, imgystart + 1, imgxstart + 1, 27, 24 ); }
+						{ e.Graphics.DrawImage( img, imgxstart + 1, imgystart + 1, 27, 24 ); }
 						// draw text itself.
-						e.Graphics.DrawString( Text, Font, SystemBrushes.FromSystemColor(this.ForeColor), new Rectangle(11, imgxstart + 24 + 2, this.Width - 20, (int)sz.Height * 2 ), stringFormat );
+						e.Graphics.DrawString( Text, Font, SystemBrushes.FromSystemColor(this.ForeColor), new Rectangle(11, imgystart + 24 + 2, this.Width - 20, (int)sz.Height * 2 ), stringFormat );
 						Cursor = Cursors.Hand;
 						break;
 				}
@@ -142,9 +142,9 @@ namespace fax.Ui.Controls
 
 				// draw image
 				if( img != null )
-				{ e.Graphics.DrawImage( img, imgystart, imgxstart, 27, 24 ); }
+				{ e.Graphics.DrawImage( img, imgxstart, imgystart, 27, 24 ); }
 				// draw text itself.
-				e.Graphics.DrawString( Text, Font, SystemBrushes.FromSystemColor(this.ForeColor), new Rectangle(10, imgxstart + 24 + 1, this.Width - 20, (int)sz.Height * 2 ), stringFormat );
+				e.Graphics.DrawString( Text, Font, SystemBrushes.FromSystemColor(this.ForeColor), new Rectangle(10, imgystart + 24 + 1, this.Width - 20, (int)sz.Height * 2 ), stringFormat );
 			}
 			
 			stringFormat.Dispose();

@@ -38,7 +38,7 @@ namespace fax.Ui.MainMenuPanels
 
                 // Up to three more attempts, stopping at the first non-null answer. If all fail,
                 // result stays null, so the list below is cleared and shown empty.
-                for (int ic = 0; ic < 3; ic++)
+                for (int i = 0; i < 3; i++)
                 {
                     result = FaxHistoryApi.ListInboxFaxes(1, 15);
                     if (result != null)

@@ -61,13 +61,13 @@ namespace fax.Ui.MainMenuPanels
                     // instead of the entry.
                     if (response.Get("type", "") == "list")
                     {
-                        foreach (ApiResponse response2 in (ApiList)response)
+                        foreach (ApiResponse childResponse in (ApiList)response)
                         {
                             try
                             {
                                 // An entry that cannot be turned into a fax is skipped silently
                                 // and does not stop the rest of the list.
-                                addedFaxesList.Add(new SentFaxes(response2));
+                                addedFaxesList.Add(new SentFaxes(childResponse));
                             }
                             catch { }
 

@@ -55,12 +55,12 @@ namespace fax.Ui.MainMenuPanels
                     // Nested lists are flattened; each child becomes its own trash entry.
                     if (response.Get("type", "") == "list")
                     {
-                        foreach (ApiResponse response2 in (ApiList)response)
+                        foreach (ApiResponse childResponse in (ApiList)response)
                         {
                             try
                             {
                                 // Entries that fail to parse are skipped without notice.
-                                addedFaxesList.Add(new Trash(response2));
+                                addedFaxesList.Add(new Trash(childResponse));
                             }
                             catch { }
 
