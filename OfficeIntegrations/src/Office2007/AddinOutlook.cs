@@ -90,9 +90,7 @@ namespace Office2007
 
         private void HandleSelectedMailItem(MailItem mail)
         {
-            List<object> list2 = new List<object>() { mail};
-
-            HandleSelection(list2);
+            HandleSelection(new List<object>() { mail});
         }
 
         private void HandleSelectedItems(Selection selectedItems)
@@ -124,16 +122,16 @@ namespace Office2007
             }
             else if (Dialog.selectRecipientsDialogShown || Dialog.selectAttachmentsDialogShown)
             {
-                Dialog d = Dialog.currentDialog as Dialog;
+                Dialog openDialog = Dialog.currentDialog as Dialog;
                 // A disposed dialog whose flags were never reset clears them here, so the next
                 // click can open a new wizard.
-                if (d.IsDisposed)
+                if (openDialog.IsDisposed)
                 {
                     Dialog.selectRecipientsDialogShown = false;
                     Dialog.selectAttachmentsDialogShown = false;
                     return;
                 }
-                d.BringToFront();
+                openDialog.BringToFront();
                 return;
             }
 
@@ -166,18 +164,18 @@ namespace Office2007
             dialog.LoadingRecipients += sendFaxWizard_LoadingRecipients;
             dialog.FinishedLoadingRecipients += sendFaxWizard_FinishedLoadingRecipients;
 
-            var Items = new List<Attachment>();
+            var attachmentsList = new List<Attachment>();
 
             // A false result disposes of the wizard, whose handlers are already attached.
-            if (!OutlookAddinHelper.AddAttachmentsToList(Items, selection))
+            if (!OutlookAddinHelper.AddAttachmentsToList(attachmentsList, selection))
             {
                 dialog.Dispose();
                 return;
             }
 
-            if (Items.Count != 0)
+            if (attachmentsList.Count != 0)
             {
-                dialog.DisplaySelectFilesControl(Items);
+                dialog.DisplaySelectFilesControl(attachmentsList);
                 dialog.Show();
             }
             else
@@ -258,17 +256,17 @@ namespace Office2007
 
         private void sendFaxWizard_FormClosing(object sender, FormClosingEventArgs e)
         {
-            var s = sender as Dialog;
+            var closedDialog = sender as Dialog;
             LogFile.Log("FormClosingEventHandler", true);
 
             // Runs on every close, whether submitted or cancelled, so the selection state and
             // loading flag always reset.
-            s.UncheckSelectedRecipients();
+            closedDialog.UncheckSelectedRecipients();
 
             if (AddressbookScanner.RescanFolders)
                 RescanFolders();
 
-            s.FreeResources();
+            closedDialog.FreeResources();
             WaitingControl.isLoading = false;
 
             _fileHandler.ClearCurrentFilesList();
@@ -364,12 +362,12 @@ namespace Office2007
         [DebuggerStepThrough]
         public Selection GetCurrentSelection()
         {
-            Explorer activeExplorer = base.InvokeMethod<Explorer>(app, "ActiveExplorer", null);
+            Explorer activeExplorer = InvokeMethod<Explorer>(app, "ActiveExplorer", null);
 
             try
             {
                 if (activeExplorer != null)
-                    return (Selection)activeExplorer.Selection;
+                    return activeExplorer.Selection;
             }
             catch (System.Exception e)
             {
@@ -383,10 +381,10 @@ namespace Office2007
         {
             // If the namespace cannot be obtained, this logs an ArgumentException and returns
             // null.
-            Microsoft.Office.Interop.Outlook.NameSpace nameSpace = base.InvokeMethod<NameSpace>(app, "GetNamespace", "MAPI");
+            Microsoft.Office.Interop.Outlook.NameSpace nameSpace = InvokeMethod<NameSpace>(app, "GetNamespace", "MAPI");
 
             if (nameSpace != null) 
-                return (Microsoft.Office.Interop.Outlook.MAPIFolder)nameSpace.GetDefaultFolder(folder);
+                return nameSpace.GetDefaultFolder(folder);
             try
             {
                 throw new ArgumentException();

@@ -20,7 +20,7 @@ namespace Office2007
                 return;
 
             string paramFileName = dirPath.ToString() + "\\" + PPapp.ActivePresentation.Name + ".pdf";
-            paramFileName = Common.FileExist(paramFileName.ToString());
+            paramFileName = Common.FileExist(paramFileName);
             try
             {
                 PPapp.ActivePresentation.SaveAs(paramFileName, 

@@ -18,7 +18,7 @@ namespace Office2007
                 return;
 
             string paramFileName = dirPath.ToString() + "\\" + visApp.ActiveDocument.Name + ".pdf";
-            paramFileName = Common.FileExist(paramFileName.ToString());
+            paramFileName = Common.FileExist(paramFileName);
             try
             {
                 visApp.ActiveDocument.ExportAsFixedFormat(

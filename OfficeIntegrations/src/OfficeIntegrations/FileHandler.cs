@@ -16,7 +16,7 @@ namespace OfficeIntegrations
     {
         const string TMP_SAVED_FILEPATH = @"HKEY_CURRENT_USER\Software\Galvira Software\OutlookAddIn\Temporary Saved Files\";
 
-        private List<string> _tmpItemsList;
+        private List<string> _currentFilesList;
         private string _temporarySavedItemsPath;
         private string _margin = "<style type=\"text/css\">BODY{margin-left:1.5cm;margin-bottom:1.5cm;margin-right:1.5cm;margin-top:1.5cm;}</style>";
 
@@ -26,11 +26,11 @@ namespace OfficeIntegrations
             if (!Directory.Exists(_temporarySavedItemsPath))
                 Directory.CreateDirectory(_temporarySavedItemsPath);
 
-            _tmpItemsList = new List<string>();
+            _currentFilesList = new List<string>();
         }
         public void ClearCurrentFilesList()
         {
-            _tmpItemsList.Clear();
+            _currentFilesList.Clear();
         }
 
 
@@ -45,7 +45,7 @@ namespace OfficeIntegrations
         {
             // Invalid file name characters are replaced first; then the containment check rejects
             // names like ".." that still resolve outside the directory.
-            string path = Path.Combine(_temporarySavedItemsPath, RemoveInvalidCharackters(a.FileName));
+            string path = Path.Combine(_temporarySavedItemsPath, RemoveInvalidCharacters(a.FileName));
             LogFile.Log(a.FileName,true);
             try
             {
@@ -53,8 +53,8 @@ namespace OfficeIntegrations
                     return;
                 a.SaveAsFile(path);
                 // The same attachment saved twice overwrites its file and is listed once.
-                if (!_tmpItemsList.Contains(path))
-                    _tmpItemsList.Add(path);
+                if (!_currentFilesList.Contains(path))
+                    _currentFilesList.Add(path);
             }
             catch (System.Exception) { }
         }
@@ -104,7 +104,7 @@ namespace OfficeIntegrations
                     {
                         // The charset meta tag and margin style are injected after <head>, so the
                         // UTF-8 file written by SaveEmail renders correctly with margins.
-                        string htmlStr = Regex.Replace(mail.HTMLBody, "(<head>|<HEAD>{1})", "<head> <meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\">" + _margin + "");
+                        string htmlStr = Regex.Replace(mail.HTMLBody, "(<head>|<HEAD>{1})", "<head> <meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\">" + _margin);
                         // A null subject falls back to "email_from_" plus the sender address.
                         SaveEmail(htmlStr, mail.Subject ?? "email_from_" + mail.SenderEmailAddress);
                     }
@@ -115,8 +115,8 @@ namespace OfficeIntegrations
                     MeetingItem meeting = item as MeetingItem;
                    
 
-                    string path = Path.Combine(_temporarySavedItemsPath, RemoveInvalidCharackters((meeting.Subject ?? "email_from_" + meeting.SenderEmailAddress)) + ".html");
-                    if (_tmpItemsList.Contains(path))
+                    string path = Path.Combine(_temporarySavedItemsPath, RemoveInvalidCharacters((meeting.Subject ?? "email_from_" + meeting.SenderEmailAddress)) + ".html");
+                    if (_currentFilesList.Contains(path))
                         path = Common.FileExist(path);
 
                     // Outlook writes the meeting HTML, which is then read back as windows-1252 and
@@ -131,7 +131,7 @@ namespace OfficeIntegrations
                         html = html.Replace("<head>", "<head>" + _margin);
 
                         File.WriteAllText(path, html,Encoding.UTF8);
-                        _tmpItemsList.Add(path);
+                        _currentFilesList.Add(path);
                     }
                     catch (System.Exception e)
                     {
@@ -146,16 +146,16 @@ namespace OfficeIntegrations
         {
             try
             {
-                filename = RemoveInvalidCharackters(filename);
+                filename = RemoveInvalidCharacters(filename);
                 // Square brackets are stripped as well as invalid file name characters.
                 filename = filename.Replace("[", "").Replace("]", "");
 
                 string path = Path.Combine(_temporarySavedItemsPath, filename + ".html");
                 // A second mail with the same subject gets a numbered file of its own.
-                if (_tmpItemsList.Contains(path))
+                if (_currentFilesList.Contains(path))
                     path = Common.FileExist(path);
                 File.WriteAllText(path, html, Encoding.UTF8);
-                _tmpItemsList.Add(path);
+                _currentFilesList.Add(path);
             }
             catch (PathTooLongException)
             {
@@ -171,7 +171,7 @@ namespace OfficeIntegrations
             }
         }
 
-        public static string RemoveInvalidCharackters(string filename)
+        public static string RemoveInvalidCharacters(string filename)
         {
             string escaped = Regex.Escape(new string(Path.GetInvalidFileNameChars()));
             string regex = String.Format("[{0}]+", escaped);
@@ -185,7 +185,7 @@ namespace OfficeIntegrations
         public string ItemListToCommandlineArgument()
         {
             string filetocome = "";
-            _tmpItemsList.ForEach((item) => {
+            _currentFilesList.ForEach((item) => {
                 // Backslashes are doubled, so C:\x.html becomes file="C:\\x.html" followed by a
                 // space.
                 item = item.Replace("\\", "\\\\");

@@ -110,19 +110,19 @@ namespace Office2007.OutlookDialogs.Dialogs
           object sender,
           ItemCheckEventArgs e)
         {
-            bool flag = false;
+            bool otherChecked = false;
             foreach (ListViewItem checkedItem in
               this.lwAttachments.Items)
             {
                 if (checkedItem.Checked && this.lwAttachments.Items[e.Index] != checkedItem)
                 {
-                    flag = true;
+                    otherChecked = true;
                     break;
                 }
             }
             // The index being unchecked is dropped from the saved set, after "email only" has
             // saved it, so it is not checked again when the list is restored.
-            if (!flag && !this.rbEmail.Checked && e.NewValue == CheckState.Unchecked)
+            if (!otherChecked && !this.rbEmail.Checked && e.NewValue == CheckState.Unchecked)
             {
                 this.rbEmail.Checked = true;
 
@@ -148,18 +148,18 @@ namespace Office2007.OutlookDialogs.Dialogs
             {
                 foreach (Attachment attachment in attachments)
                 {
-                    int num = 0;
+                    int size = 0;
                     // Size is read late-bound, and only on Outlook 2007 and 2010. Elsewhere it
                     // stays 0 and the column shows 0.
                     if (AddinOutlook.IsOutlook2007 || AddinOutlook.IsOutlook2010)
                     {
 
-                        num = (int)attachment.GetType().InvokeMember("Size", BindingFlags.GetProperty, null, attachment, null);
+                        size = (int)attachment.GetType().InvokeMember("Size", BindingFlags.GetProperty, null, attachment, null);
                     }
                     ListViewItem listViewItem = this.lwAttachments.Items.Add(new ListViewItem(new string[2]
                     {
             attachment.DisplayName,
-            SelectFilesControl.FormatSize(num).ToString()
+            SelectFilesControl.FormatSize(size).ToString()
                     }));
                     // The Tag keeps the Outlook attachment so GetAttachments can return it.
                     listViewItem.Tag = attachment;
@@ -197,16 +197,16 @@ namespace Office2007.OutlookDialogs.Dialogs
         /// The array follows CheckedItems order. With "email only" selected every item is
         /// unchecked, so the result is empty.
         /// </summary>
-        public void GetAttachments(out Attachment[] Attachments)
+        public void GetAttachments(out Attachment[] attachments)
         {
-            Attachments = new Attachment[this.lwAttachments.CheckedItems.Count];
-            int num = 0;
+            attachments = new Attachment[this.lwAttachments.CheckedItems.Count];
+            int index = 0;
             foreach (
               ListViewItem checkedItem in
               this.lwAttachments.CheckedItems)
             {
-                Attachments[num] = checkedItem.Tag as Attachment;
-                ++num;
+                attachments[index] = checkedItem.Tag as Attachment;
+                ++index;
             }
         }
 
@@ -261,9 +261,7 @@ namespace Office2007.OutlookDialogs.Dialogs
             }
             else
             {
-                List<int> previouslyCheckedIndices = this._previouslyCheckedIndices;
-                Action<int> action1 = i => this.lwAttachments.Items[i].Checked = true;
-                previouslyCheckedIndices.ForEach(action1);
+                this._previouslyCheckedIndices.ForEach(i => this.lwAttachments.Items[i].Checked = true);
                 this._previouslyCheckedIndices.Clear();
                 this.lwAttachments.Enabled = true;
             }

@@ -107,7 +107,7 @@ namespace Office2007.OutlookDialogs.Dialogs
             {
                 // Column order fixes the subitems: index 0 holds the name and index 2 the fax
                 // number. For duplicate fax numbers, the first name found is kept.
-                selectedItems.ToList().ForEach(item =>
+                selectedItems.ForEach(item =>
                                                    {
                                                        string faxnumber = item.SubItems[2].Text;
                                                        if (!recipients.ContainsKey(faxnumber))
@@ -131,13 +131,11 @@ namespace Office2007.OutlookDialogs.Dialogs
         {
             if (InvokeRequired)
             {
-                var res = true;
                 try
                 {
                     // This runs the same method again on the UI thread. A disposed control gives
                     // false without logging, and the searcher stops on false.
-                    res = (bool)Invoke(new BeginEndUpdateDelegate(CallBeginEndUpdate));
-                    return res;
+                    return (bool)Invoke(new BeginEndUpdateDelegate(CallBeginEndUpdate));
                 }
                 catch (ThreadAbortException)
                 {

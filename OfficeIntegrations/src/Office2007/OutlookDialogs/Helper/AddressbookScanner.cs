@@ -58,9 +58,9 @@ namespace Office2007.OutlookDialogs.Helper
         #endregion
 
         #region CONSTRUCTORS-DESTRUCTORS
-        public AddressbookScanner(MAPIFolder contactFodlers)
+        public AddressbookScanner(MAPIFolder contactFolders)
         {
-            _contactFolders = contactFodlers;
+            _contactFolders = contactFolders;
 
             // A fresh scanner starts out as not scanned, not aborted and not needing a rescan.
             _foldersScanned = false;
@@ -171,12 +171,12 @@ namespace Office2007.OutlookDialogs.Helper
                 var restrictedItems = contactFolder.Items.Restrict(_restrictFilter);
                 // The count logged here is every item in the folder, not the filtered count.
                 LogFile.Log(contactFolder.Items.Count.ToString() + " contacts in folder " + contactFolder.Name, true);
-                var items = restrictedItems.Count;
-                if (restrictedItems != null && items > 0)
+                var itemCount = restrictedItems.Count;
+                if (restrictedItems != null && itemCount > 0)
                 {
                     // Outlook Items collections are 1-based, so the loop runs from 1 to Count
                     // inclusive.
-                    for (var i = 1; i <= items; i++)
+                    for (var i = 1; i <= itemCount; i++)
                     {
                         ContactItem contactItem;
                         try

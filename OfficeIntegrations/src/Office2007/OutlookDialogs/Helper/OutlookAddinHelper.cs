@@ -71,23 +71,23 @@ namespace Office2007.OutlookDialogs.Helper {
         public static List<object> GetCurrentSelectionAsList(Selection sel) {
             List<object> list = new List<object>();
             if (sel != null) {
-                foreach (object @object in sel) {
-                    if (@object != null) {
+                foreach (object item in sel) {
+                    if (item != null) {
                         // The Parent is read only to test whether the unsent mail can still be
                         // reached. If reading it throws, the item is skipped rather than added.
-                        if (@object is MailItem && !((MailItem)@object).Sent) {
+                        if (item is MailItem && !((MailItem)item).Sent) {
                             try {
-                                object parent = ((MailItem)@object).Parent;
+                                object parent = ((MailItem)item).Parent;
                             } catch (System.Exception) {
                                 continue;
                             }
                         }
                         // Unsent meeting items are never collected.
-                        if (@object is MeetingItem && !((MeetingItem)@object).Sent) {
+                        if (item is MeetingItem && !((MeetingItem)item).Sent) {
 
                             continue;
                         }
-                        list.Add(@object);
+                        list.Add(item);
                     }
                 }
             }
@@ -307,11 +307,11 @@ namespace Office2007.OutlookDialogs.Helper {
                         
                     }
                 } catch(System.Runtime.InteropServices.COMException cex) {
-                    string ex = string.Format("{0:x}", cex.ErrorCode);
+                    string errorCode = string.Format("{0:x}", cex.ErrorCode);
                     // The error code is matched as hexadecimal text, and only an error containing
                     // 4010A drops the contact from the cached list. Any other COM error leaves the
                     // list as it is.
-                    if (ex.ToUpper().Contains("4010A") && contact != null) {
+                    if (errorCode.ToUpper().Contains("4010A") && contact != null) {
                         try {
                             lock (manager.Contacts) {
                                 manager.Contacts.Remove(contact);

@@ -9,7 +9,7 @@ namespace Office2007.OutlookDialogs.Helper
 {
     public class RecipientManager
     {
-        #region Memebers
+        #region Members
         private Dictionary<string, ListViewItem> _recipients = new Dictionary<string, ListViewItem>();
         private List<ContactItem> _contacts = new List<ContactItem>();
         #endregion
@@ -38,9 +38,9 @@ namespace Office2007.OutlookDialogs.Helper
         }
         public static ListViewItem CreateRecipient(String fullName, String companyName, String faxnumber, String entryID)
         {
-            ListViewItem lvWi = new ListViewItem(new String[] { fullName, companyName, faxnumber });
-            lvWi.Tag = entryID;
-            return lvWi;
+            ListViewItem listViewItem = new ListViewItem(new String[] { fullName, companyName, faxnumber });
+            listViewItem.Tag = entryID;
+            return listViewItem;
         }
         #endregion
 
@@ -63,12 +63,12 @@ namespace Office2007.OutlookDialogs.Helper
         {
             if (!String.IsNullOrEmpty(id))
             {
-                KeyValuePair<String, ListViewItem> kvP = GetRecipientFromList(id);
-                if (kvP.Key != null)
+                KeyValuePair<String, ListViewItem> recipient = GetRecipientFromList(id);
+                if (recipient.Key != null)
                 {
                     lock (_recipients)
                     {
-                        _recipients.Remove(kvP.Key);
+                        _recipients.Remove(recipient.Key);
                     }
                     OfficeIntegrations.LogFile.Log("Removed Contact{" + id + "} From list", true);
                     return true;
@@ -84,13 +84,13 @@ namespace Office2007.OutlookDialogs.Helper
             KeyValuePair<String, ListViewItem> kvPair = new KeyValuePair<string, ListViewItem>(null, null);
             lock (_recipients)
             {
-                IEnumerable<KeyValuePair<String, ListViewItem>> query = _recipients.Where(kvPair2 =>
+                IEnumerable<KeyValuePair<String, ListViewItem>> query = _recipients.Where(entry =>
                 {
-                    if (kvPair2.Value != null)
+                    if (entry.Value != null)
                     {
-                        if (kvPair2.Value.Tag != null)
+                        if (entry.Value.Tag != null)
                         {
-                            return kvPair2.Value.Tag.ToString().Equals(id);
+                            return entry.Value.Tag.ToString().Equals(id);
                         }
                         else
                         {
@@ -106,9 +106,9 @@ namespace Office2007.OutlookDialogs.Helper
 
                 // If several entries carry the same ID, the last match wins. When nothing matches,
                 // the pair stays (null, null), and callers test Key for null.
-                foreach (KeyValuePair<String, ListViewItem> kvp2 in query)
+                foreach (KeyValuePair<String, ListViewItem> match in query)
                 {
-                    kvPair = kvp2;
+                    kvPair = match;
                     OfficeIntegrations.LogFile.Log("Item found", true);
                 }
             }
@@ -125,7 +125,7 @@ namespace Office2007.OutlookDialogs.Helper
             {
                 // True when any entry has this ID; a contact with two fax numbers has two. A null
                 // Value throws here; the exception is logged and the result is false.
-                if (_recipients.Where(kvpAir => kvpAir.Value.Tag != null && kvpAir.Value.Tag.ToString().Equals(id)).Count() >= 1)
+                if (_recipients.Where(entry => entry.Value.Tag != null && entry.Value.Tag.ToString().Equals(id)).Count() >= 1)
                 {
                     return true;
                 }
