@@ -48,7 +48,7 @@ namespace OfficeIntegrations
         }
         public void AppendAttachment(Attachment a)
         {
-            string path = Path.Combine(_temporarySavedItemsPath, RemoveInvalidCharackters(a.FileName));    
+            string path = Path.Combine(_temporarySavedItemsPath, RemoveInvalidCharacters(a.FileName));    
             LogFile.Log(a.FileName,true);
             try
             {
@@ -112,7 +112,7 @@ namespace OfficeIntegrations
                 {
                     MeetingItem meeting = item as MeetingItem;
 
-                    string path = Path.Combine(_temporarySavedItemsPath, RemoveInvalidCharackters(((_MeetingItem) meeting).Subject ?? ("email_from_" + ((_MeetingItem) meeting).SenderEmailAddress)) + ".html");
+                    string path = Path.Combine(_temporarySavedItemsPath, RemoveInvalidCharacters(((_MeetingItem) meeting).Subject ?? ("email_from_" + ((_MeetingItem) meeting).SenderEmailAddress)) + ".html");
                     if (_currentFilesList.Contains(path)) path = Common.FileExist(path);
                     ((_MeetingItem) meeting).SaveAs(path, OlSaveAsType.olHTML);
                     try
@@ -140,7 +140,7 @@ namespace OfficeIntegrations
         {
             try
             {
-                filename = RemoveInvalidCharackters(filename);
+                filename = RemoveInvalidCharacters(filename);
                 filename = filename.Replace("[", "").Replace("]", "");
                 string filepath = Path.Combine(_temporarySavedItemsPath, filename + ".html");
                 // A second mail with the same subject gets a numbered file of its own.
@@ -162,7 +162,7 @@ namespace OfficeIntegrations
             }
         }
 
-        public static string RemoveInvalidCharackters(string filename)
+        public static string RemoveInvalidCharacters(string filename)
         {
             string invalidChars = Regex.Escape(new string(Path.GetInvalidFileNameChars()));
             // Each run of invalid characters becomes one underscore, e.g. "a:?b" becomes "a_b".
