@@ -160,9 +160,9 @@ namespace AddinUtils
         /// Each key is an attribute name on a setting element, for example setting BTN_SEND="...",
         /// and each call parses the whole file again.
         /// </summary>
-        private static string GetParam(string atrname)
+        private static string GetParam(string attrname)
         {
-            return XmlReader.GetParam("setting", atrname);
+            return XmlReader.GetParam("setting", attrname);
         }
 
         /// <summary>

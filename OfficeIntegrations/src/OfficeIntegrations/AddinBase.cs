@@ -61,9 +61,9 @@ namespace OfficeIntegrations
                 LogFile.Log("IsPrinterInstalled(\"" + printer + "\")", true);
                 // The match is exact and case-sensitive, and any exception while listing printers
                 // counts as not installed.
-                foreach (string i_printer in PrinterSettings.InstalledPrinters)
+                foreach (string installedPrinter in PrinterSettings.InstalledPrinters)
                 {
-                    if (i_printer.Equals(printer))
+                    if (installedPrinter.Equals(printer))
                         return true;
                 }
             }

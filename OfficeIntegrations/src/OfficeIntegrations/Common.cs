@@ -102,11 +102,11 @@ namespace OfficeIntegrations
                     p.Start();
                 }
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
                 // Start failures are logged only; the caller never learns that the client did not
                 // start.
-                LogFile.LogException(e1);
+                LogFile.LogException(ex);
             }
         }
 

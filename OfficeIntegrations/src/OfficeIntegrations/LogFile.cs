@@ -181,7 +181,7 @@ namespace OfficeIntegrations
         public static void LogException(Exception ex)
         {
             if (ex == null) return;
-            var exceptionMessage = ""; ;
+            var exceptionMessage = "";
 
             //global error handler 
             var nl = Environment.NewLine;

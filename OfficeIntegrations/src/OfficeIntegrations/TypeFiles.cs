@@ -37,7 +37,7 @@ namespace OfficeIntegrations
             {
                 // The extension keeps its leading dot, so the XML entries must be written as
                 // ".pdf" and the match is case-sensitive.
-                extension = Path.GetExtension(@param);
+                extension = Path.GetExtension(param);
             }
             catch
             {
