@@ -149,8 +149,8 @@ namespace fax.Classes
                     browserPath = key.GetValue(null).ToString().ToLower().Replace("\"", "");
                     if (!browserPath.EndsWith("exe"))
                     {
-                        var l = browserPath.LastIndexOf(".exe") + 4;
-                        browserPath = browserPath.Substring(0, l);
+                        var exeEnd = browserPath.LastIndexOf(".exe") + 4;
+                        browserPath = browserPath.Substring(0, exeEnd);
                     }
                     key.Close();
                 }

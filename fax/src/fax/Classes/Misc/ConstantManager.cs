@@ -705,8 +705,8 @@ namespace fax.Classes.Misc
                 if (languageContent == null) return false;
                 else
                 {
-                    string tmp = "";
-                    _constantList.GetValues().ForEach(item => tmp = tmp + item + ", ");
+                    string requestedKeys = "";
+                    _constantList.GetValues().ForEach(item => requestedKeys = requestedKeys + item + ", ");
 
                     // Every key in _constantList is requested in one call. A key that is not in
                     // that list is never fetched, so new interface texts must be added there
@@ -740,12 +740,12 @@ namespace fax.Classes.Misc
                     {
                         if (res == null)
                         {
-                            // This text is built only for the error report. tmp holds the
+                            // This text is built only for the error report. requestedKeys holds the
                             // requested keys joined with ", " so that the report shows exactly
                             // what was asked for.
                             var sendToServerString = "file: fax.Classes.Misc.ConstantManager.cs\n" +
                                 "function: CommonApi.ListStrings(_constantList, CultureID, false);\n" +
-                                "value: CultureID == " + CultureID + "\nvalue: _constantList == " + tmp + "\ncause: res == null\nline: 290\n";
+                                "value: CultureID == " + CultureID + "\nvalue: _constantList == " + requestedKeys + "\ncause: res == null\nline: 290\n";
                             AppUtility.SendErrorMessage(sendToServerString, "");
 
                             // When the call returns no result at all, it is reported in the
@@ -839,7 +839,7 @@ namespace fax.Classes.Misc
         /// <returns>The country code, or an empty string if it could not be determined</returns>
         private string GetLocationCountryISO()
         {
-            var ns = string.Empty;
+            var countryCode = string.Empty;
             XmlTextReader reader = null;
             try
             {
@@ -873,14 +873,14 @@ namespace fax.Classes.Misc
                                 // The flag is cleared after one value is taken. Only the text
                                 // directly inside a CountryCode element is kept, and a later
                                 // CountryCode element would overwrite it.
-                                ns = reader.Value;
+                                countryCode = reader.Value;
                                 inCountryCodeElement = false;
                             }
                             break;
                     }
                 } while (reader.EOF == false);
 
-                return ns;
+                return countryCode;
             }
             catch (Exception)
             {
