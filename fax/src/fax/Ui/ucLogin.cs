@@ -13,7 +13,7 @@ namespace fax.Ui
     /// </summary>
     public class ucLogin : ucBaseControl
     {
-        private const string IdentifierKey = "loginIdentifier";
+        internal const string IdentifierKey = "loginIdentifier";
         private string culture;
         private TextBox txtUsername = new TextBox { Name = "txtUsername", Width = 250 };
         private TextBox txtPassword = new TextBox { Name = "txtPassword", Width = 250, UseSystemPasswordChar = true };

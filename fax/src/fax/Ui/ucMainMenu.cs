@@ -208,7 +208,7 @@ namespace fax.Ui
             new Thread(() =>
             {
                 DorroLorUser.CurrentUser.LogOut();
-                UserConstStrings.Current.Remove("loginIdentifier");
+                UserConstStrings.Current.Remove(ucLogin.IdentifierKey);
                 StopLoadData();
                 Close(UcResult.Login);
             }) { IsBackground = true }.Start();
