@@ -136,7 +136,7 @@ namespace fax
             srv.Start();
         }        
 
-        private static void srv_OnAppendArgs(string[] Args)
+        private static void srv_OnAppendArgs(string[] args)
         {
             Type type = null;
 
@@ -167,7 +167,7 @@ namespace fax
 
             lock (faxCmd)
             {
-                Args.ToList().ForEach(item =>
+                args.ToList().ForEach(item =>
                 {
                     //file=
                     if (item.IndexOf("file=") == 0)
@@ -261,8 +261,8 @@ namespace fax
 
         static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            Exception eOb = e.ExceptionObject as Exception;
-            new ThreadExceptionHandler().ApplicationThreadException(sender, new ThreadExceptionEventArgs(eOb));
+            Exception exception = e.ExceptionObject as Exception;
+            new ThreadExceptionHandler().ApplicationThreadException(sender, new ThreadExceptionEventArgs(exception));
         }               
     }
 }

@@ -91,7 +91,7 @@ namespace fax.Ui
                     RegistryKeyPermissionCheck.ReadSubTree);
                     if (regKey == null)
                         throw new Exception();
-                    string version = regKey.GetValue("Version").ToString().Clone().ToString();
+                    string version = regKey.GetValue("Version").ToString();
                     regKey.Close();
 
                     return version;
@@ -114,7 +114,7 @@ namespace fax.Ui
                     RegistryKeyPermissionCheck.ReadSubTree);
                     if (regKey == null)
                         throw new Exception();
-                    string app = regKey.GetValue("App").ToString().Clone().ToString();
+                    string app = regKey.GetValue("App").ToString();
                     regKey.Close();
 
                     return app;
@@ -238,8 +238,7 @@ namespace fax.Ui
             var result = CommonApi.ListVersions(os);
             if (result == null || result.State != ApiResultState.Success)
             {
-                string msg = "";
-                msg = "file: fax.Ui.frmContainer.cs\nfunction: CommonApi.ListVersions(os);\ncause: result == " + ((result == null) ? "null\n" : result.State + "\n");
+                string msg = "file: fax.Ui.frmContainer.cs\nfunction: CommonApi.ListVersions(os);\ncause: result == " + ((result == null) ? "null\n" : result.State + "\n");
                 if (os != null)
                     msg += "value: os.VersionMajor == " + os.VersionMajor + "\nvalue: os.VersionMinor == " + os.VersionMinor + "\nvalue: os.Build == " + os.Build + "\nvalue: os.ServicePack == " + os.ServicePack + "\nvalue: os.Bits == " + os.Bits + "\n";
                 else
@@ -260,19 +259,19 @@ namespace fax.Ui
             string version = "";
             string link = "";
             string release = "";
-            foreach (ApiResponse vs in list)
+            foreach (ApiResponse entry in list)
             {
-                if (vs.Get("Application", "").ToLower().Equals("WindowsClient".ToLower()))
+                if (entry.Get("Application", "").ToLower().Equals("WindowsClient".ToLower()))
                 {
-                    version = vs.Get("Version", "");
-                    link = vs.Get("UpdateUrl", "");
-                    release = vs.Get("ReleaseDate", "");
+                    version = entry.Get("Version", "");
+                    link = entry.Get("UpdateUrl", "");
+                    release = entry.Get("ReleaseDate", "");
                 }
-                if (vs.Get("Application", "").ToLower().Equals("OfficeAddIn".ToLower()))
+                if (entry.Get("Application", "").ToLower().Equals("OfficeAddIn".ToLower()))
                 {
-                    OfficeAddInVersion.Add("version", vs.Get("Version", ""));
-                    OfficeAddInVersion.Add("link", vs.Get("UpdateUrl", ""));
-                    OfficeAddInVersion.Add("release", vs.Get("ReleaseDate", ""));
+                    OfficeAddInVersion.Add("version", entry.Get("Version", ""));
+                    OfficeAddInVersion.Add("link", entry.Get("UpdateUrl", ""));
+                    OfficeAddInVersion.Add("release", entry.Get("ReleaseDate", ""));
                 }
             }
             System.Version currentVersion = null;
@@ -438,19 +437,19 @@ namespace fax.Ui
             SetWindowSize();
             windowSize = true;
             windowLocation = true;
-            string l = UserConstStrings.Current.Get("lastLang", null);
-            var globalsettings = ConstantManager.GetInstance();
+            string lastLang = UserConstStrings.Current.Get("lastLang", null);
+            var constantManager = ConstantManager.GetInstance();
             System.Globalization.CultureInfo ci = null;
-            if (!string.IsNullOrEmpty(l))
+            if (!string.IsNullOrEmpty(lastLang))
             {
-                ci = new System.Globalization.CultureInfo(l);
+                ci = new System.Globalization.CultureInfo(lastLang);
             }
             else
             {
                 ci = System.Globalization.CultureInfo.CurrentCulture;
             }
             ConstantManager.SetUICulture(ci);
-            bool result = globalsettings.GetStrings();
+            bool result = constantManager.GetStrings();
             culture = ci.TwoLetterISOLanguageName == "zh" ? ci.Name : ci.TwoLetterISOLanguageName;
             return result;
         }
@@ -496,20 +495,20 @@ namespace fax.Ui
             switch (uc.UcReturn)
             {
                 case UcResult.Login:
-                    RemoveConrtol();
+                    RemoveControl();
                     AppendControl(new ucLogin(culture));
                     break;
                 case UcResult.MainMenu:
-                    RemoveConrtol();
+                    RemoveControl();
                     AppendControl(new ucMainMenu());
                     break;
                 case UcResult.SignUp:
-                    RemoveConrtol();
+                    RemoveControl();
                     AppendControl(new ucSignUp());
                     break;
                 case UcResult.Update:
                     StopMouseHook();
-                    RemoveConrtol();
+                    RemoveControl();
                     StartLoading();
                     System.Threading.ThreadPool.QueueUserWorkItem((obj) =>
                     {
@@ -596,7 +595,7 @@ namespace fax.Ui
             }
         }
 
-        void RemoveConrtol()
+        void RemoveControl()
         {
             try
             {
