@@ -37,7 +37,7 @@ namespace fax.Classes.Fax
             ApiResponse response = null;
             try
             {
-                response = global::fax.Api.FaxJobApi.Create(AppUtility.GetLocalIP());
+                response = FaxJobApi.Create(AppUtility.GetLocalIP());
                 if (response == null)
                 {
                     string file = "file: fax.Classes.Fax.FaxJob.cs\n";
@@ -50,7 +50,7 @@ namespace fax.Classes.Fax
 
                     for (int i = 0; i < 3; i++)
                     {
-                        response = global::fax.Api.FaxJobApi.Create(AppUtility.GetLocalIP());
+                        response = FaxJobApi.Create(AppUtility.GetLocalIP());
                         if (response != null)
                             break;
                     }
@@ -73,8 +73,7 @@ namespace fax.Classes.Fax
         /// </summary>
         public  void Cancel()
         {
-            ApiResult result = null;
-            result = global::fax.Api.FaxJobApi.Cancel(uuid, false);
+            ApiResult result = FaxJobApi.Cancel(uuid, false);
 
             if (result == null)
             {
@@ -88,7 +87,7 @@ namespace fax.Classes.Fax
 
                 for (int i = 0; i < 3; i++)
                 {
-                    result = global::fax.Api.FaxJobApi.Cancel(uuid, false);
+                    result = FaxJobApi.Cancel(uuid, false);
                     if (result != null)
                         break;
                 }
@@ -209,7 +208,7 @@ namespace fax.Classes.Fax
             ApiList result = null;
             try
             {
-                result = global::fax.Api.UserInfoApi.ListCovers();
+                result = UserInfoApi.ListCovers();
             }
             catch (Exception e)
             {
@@ -251,7 +250,7 @@ namespace fax.Classes.Fax
         }
         public void GetFaxState()
         {
-            ApiResult result = global::fax.Api.FaxJobApi.GetFaxState();
+            ApiResult result = FaxJobApi.GetFaxState();
 
             if (result == null)
                 return;
@@ -266,8 +265,7 @@ namespace fax.Classes.Fax
         /// </summary>
         public string Send()
         {
-            string recipientsError = global::fax.Api.FaxJobApi.Send("", "");
-            return recipientsError;
+            return FaxJobApi.Send("", "");
         }
         public void RemoveRecipients()
         {
@@ -292,7 +290,7 @@ namespace fax.Classes.Fax
             if (!_recipients.Contains(recipient))
                 return "";
             // Spaces are removed from the number before it is sent to the server.
-            ApiResult res = global::fax.Api.FaxJobApi.RemoveRecipient(recipient.FaxNumber.Replace(" ", ""));
+            ApiResult res = FaxJobApi.RemoveRecipient(recipient.FaxNumber.Replace(" ", ""));
 
             string deleteResult = "";
 
@@ -308,7 +306,7 @@ namespace fax.Classes.Fax
 
                 for (int i = 0; i < 3; i++)
                 {
-                    res = global::fax.Api.FaxJobApi.RemoveRecipient(recipient.FaxNumber.Replace(" ", ""));
+                    res = FaxJobApi.RemoveRecipient(recipient.FaxNumber.Replace(" ", ""));
                     if (res != null)
                         break;
                 }
@@ -338,7 +336,7 @@ namespace fax.Classes.Fax
             if (_recipients.Contains(recipient))
                 return "";
 
-            ApiResult addResult = global::fax.Api.FaxJobApi.AddRecipient(recipient.FaxNumber, recipient.Name, os, recipient.Type);
+            ApiResult addResult = FaxJobApi.AddRecipient(recipient.FaxNumber, recipient.Name, os, recipient.Type);
 
             if (addResult == null)
             {
@@ -359,7 +357,7 @@ namespace fax.Classes.Fax
 
                 for (int i = 0; i < 3; i++)
                 {
-                    addResult = global::fax.Api.FaxJobApi.AddRecipient(recipient.FaxNumber, recipient.Name, os, recipient.Type);
+                    addResult = FaxJobApi.AddRecipient(recipient.FaxNumber, recipient.Name, os, recipient.Type);
                     if (addResult != null)
                         break;
                 }
@@ -393,8 +391,7 @@ namespace fax.Classes.Fax
                         if (_current != null)
                         {
                             _current.countAddRecipient = countAddRecipient;
-                            string result = _current.AddRecipient(recipient, os);
-                            return result;
+                            return _current.AddRecipient(recipient, os);
                         }
                         else
                         {
@@ -412,7 +409,7 @@ namespace fax.Classes.Fax
         /// </summary>
         public File AddFile(string filename, string fileToUpload, string app = "", string appVersion = "")
         {
-            ApiResult result = global::fax.Api.FaxJobApi.AddFile(filename, fileToUpload, app, appVersion);
+            ApiResult result = FaxJobApi.AddFile(filename, fileToUpload, app, appVersion);
             if (result == null)
             {
                 string file = "file: fax.Classes.Fax.FaxJob.cs\n";
@@ -428,7 +425,7 @@ namespace fax.Classes.Fax
 
                 for (int i = 0; i < 3; i++)
                 {
-                    result = global::fax.Api.FaxJobApi.AddFile(filename, fileToUpload, app, appVersion);
+                    result = FaxJobApi.AddFile(filename, fileToUpload, app, appVersion);
                     if (result != null)
                         break;
                 }
@@ -452,7 +449,7 @@ namespace fax.Classes.Fax
 
         public File AddFileFromOnlineStorage(string provider, string uuid)
         {
-            ApiResult result = global::fax.Api.FaxJobApi.AddFileFromOnlineStorage(provider, uuid);
+            ApiResult result = FaxJobApi.AddFileFromOnlineStorage(provider, uuid);
             if (result == null)
             {
                 string file = "file: fax.Classes.Fax.FaxJob.cs\n";
@@ -466,7 +463,7 @@ namespace fax.Classes.Fax
 
                 for (int i = 0; i < 3; i++)
                 {
-                    result = global::fax.Api.FaxJobApi.AddFileFromOnlineStorage(provider, uuid);
+                    result = FaxJobApi.AddFileFromOnlineStorage(provider, uuid);
                     if (result != null)
                         break;
                 }
@@ -485,13 +482,9 @@ namespace fax.Classes.Fax
                 throw new Exception(result.ErrorMessage);
             }
         }
-        /// <summary>
-        /// The local list is updated before the server state is checked, so the file leaves Files
-        /// even when the server reports an error.
-        /// </summary>
         public string RemoveFile(File fileToRemove)
         {
-            ApiResult result = global::fax.Api.FaxJobApi.RemoveFile(fileToRemove.FileUuid);
+            ApiResult result = FaxJobApi.RemoveFile(fileToRemove.FileUuid);
             string message = "";
             if (result == null)
             {
@@ -505,7 +498,7 @@ namespace fax.Classes.Fax
 
                 for (int i = 0; i < 3; i++)
                 {
-                    result = global::fax.Api.FaxJobApi.RemoveFile(fileToRemove.FileUuid);
+                    result = FaxJobApi.RemoveFile(fileToRemove.FileUuid);
                     if (result != null)
                         break;
                 }
@@ -533,7 +526,7 @@ namespace fax.Classes.Fax
 
         public void SetCover(Cover selectedCover, string coverPageText)
         {
-            ApiResult result = global::fax.Api.FaxJobApi.SetCover(selectedCover.Id, coverPageText, selectedCover.TemplateId);
+            FaxJobApi.SetCover(selectedCover.Id, coverPageText, selectedCover.TemplateId);
         }
         private void RaiseFailedAddingRecipients(List<FaxRecipient> failedRecipients)
         {

@@ -55,7 +55,7 @@ namespace fax.Classes.Fax
         ////////////////////////////////////////////////
         public bool IsSlowNumber()
         {
-            ApiResult result = global::fax.Api.NumberInfoApi.GetPagePrice(FaxNumber);
+            ApiResult result = NumberInfoApi.GetPagePrice(FaxNumber);
             if (result == null || result.State != ApiResultState.Success)
             {
                 //Error

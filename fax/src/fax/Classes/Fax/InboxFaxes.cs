@@ -63,7 +63,7 @@ namespace fax.Classes.Fax
             // formatted form. If all four attempts fail, the raw sender number is kept.
             if (!string.IsNullOrEmpty(SenderNumber))
             {
-                ApiResult result = global::fax.Api.NumberInfoApi.GetPagePrice(SenderNumber);
+                ApiResult result = NumberInfoApi.GetPagePrice(SenderNumber);
                 if (result == null)
                 {
                     string file = "file: fax.Classes.Fax.InboxFaxes.cs\n";
@@ -76,7 +76,7 @@ namespace fax.Classes.Fax
 
                     for (int i = 0; i < 3; i++)
                     {
-                        result = global::fax.Api.NumberInfoApi.GetPagePrice(SenderNumber);
+                        result = NumberInfoApi.GetPagePrice(SenderNumber);
                         if (result != null)
                             break;
                     }
