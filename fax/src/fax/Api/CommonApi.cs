@@ -82,7 +82,7 @@ namespace fax.Api
                 if (downloadedPreview == null)
                 {
                     // This message is fixed English text, unlike the localised errors elsewhere.
-                    throw new Exception("Incorrect server response. Please try again later.");
+                    throw new Exception(Ui.frmContainer.ErrServerIncorrect);
                 }
             }
             if (downloadedPreview.State != WeltaLin.ApiResultState.Success)

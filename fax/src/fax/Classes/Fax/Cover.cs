@@ -101,7 +101,7 @@ namespace fax.Classes.Fax
                 if (downloadedPreview == null)
                 {
                     AppUtility.SendErrorMessage(errorMessage, "");
-                    message = "Incorrect server response. Please try again later.";
+                    message = Ui.frmContainer.ErrServerIncorrect;
                 }
                 else
                 {

@@ -542,7 +542,7 @@ namespace fax.Classes.Fax
 
                 AppUtility.SendErrorMessage(info, "");
 
-                throw new Exception("Incorrect server response. Please try again later.");
+                throw new Exception(Ui.frmContainer.ErrServerIncorrect);
             }
 
             if (result.State != WeltaLin.ApiResultState.Success)
