@@ -36,9 +36,9 @@ namespace fax.Classes.Fax
 
             int number = 0;
 
-            regPrefixCounry = new Regex("^\\d{1,4}$");
-            regNumberCounry = new Regex("^\\d{5,*}$");
-            regGlobNumberCounry = new Regex("^\\d+$");
+            regPrefixCountry = new Regex("^\\d{1,4}$");
+            regNumberCountry = new Regex("^\\d{5,*}$");
+            regGlobNumberCountry = new Regex("^\\d+$");
 
             listImg = new ImageList();
             // Each flag in the strip is 16 by 16 pixels, so the strip is split into images by that
@@ -309,9 +309,9 @@ namespace fax.Classes.Fax
             ListNumber.Add(new Number(number++, "IX", "Inmarsat SNAC", "870"));
         }
 
-        static Regex regPrefixCounry;
-        static Regex regNumberCounry;
-        static Regex regGlobNumberCounry;
+        static Regex regPrefixCountry;
+        static Regex regNumberCountry;
+        static Regex regGlobNumberCountry;
 
         /// <summary>
         /// This is the cache behind repeated keystrokes. lastNumber is the country last found, and
@@ -424,7 +424,7 @@ namespace fax.Classes.Fax
         {
             // Only 1 to 4 digits, with the '+' already stripped, are treated as a dialling prefix.
             // Longer input or any non-digit skips the local table.
-            if (!regPrefixCounry.IsMatch(code))
+            if (!regPrefixCountry.IsMatch(code))
                 return null;
 
             var items = NotFullMatchListNumbers(code);
@@ -465,7 +465,7 @@ namespace fax.Classes.Fax
 
         private static Image FullMatchFlagResources(string code)
         {
-            if (!regPrefixCounry.IsMatch(code))
+            if (!regPrefixCountry.IsMatch(code))
                 return null;
 
             var item = FullMatchFlagNumber(code);
