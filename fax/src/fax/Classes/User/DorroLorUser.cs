@@ -272,21 +272,21 @@ namespace fax.Classes.User
         /// <param name="buy_credit">is buy_credit allow</param>
         private void SetValueCredit(ApiResult resp, ref sbyte see_credit, ref sbyte buy_credit)
         {
-            ApiList UserRights = resp.GetList("UserRights");
-            if (UserRights == null)
+            ApiList userRights = resp.GetList("UserRights");
+            if (userRights == null)
             {
                 return;
             }
-            foreach (ApiResponse res in UserRights)
+            foreach (ApiResponse right in userRights)
             {
-                string name = res.Get("name", "");
+                string name = right.Get("name", "");
                 switch (name)
                 {
                     case "see_credit":
-                        see_credit = (sbyte)(res.Get("allowed", "") == "1" ? 1 : 0);
+                        see_credit = (sbyte)(right.Get("allowed", "") == "1" ? 1 : 0);
                         break;
                     case "buy_credit":
-                        buy_credit = (sbyte)(res.Get("allowed", "") == "1" ? 1 : 0);
+                        buy_credit = (sbyte)(right.Get("allowed", "") == "1" ? 1 : 0);
                         break;
                     case "buy_number":
                     case "transfer_credit":
