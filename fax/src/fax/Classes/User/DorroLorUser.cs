@@ -479,9 +479,9 @@ namespace fax.Classes.User
             {
                 throw new Exception(res.ErrorMessage);
             }
-            ApiList Providers = res.GetList("Providers");
+            ApiList providers = res.GetList("Providers");
             _notificationSettings = new List<NotificationSetting>();
-            foreach (ApiResponse resp in Providers)
+            foreach (ApiResponse resp in providers)
             {
                 _notificationSettings.Add(new NotificationSetting(resp));
             }

@@ -48,12 +48,12 @@ namespace fax.Ui.MainMenuPanels
             {
                 uint addedfaxCount = 0;
 
-                WeltaLin.ApiList ApiList = result.GetList("OutboxFaxes");
-                foreach (WeltaLin.ApiResponse _fax in ApiList)
+                WeltaLin.ApiList outboxFaxes = result.GetList("OutboxFaxes");
+                foreach (WeltaLin.ApiResponse response in outboxFaxes)
                 {
-                    if (_fax.Get("type", "") == "list")
+                    if (response.Get("type", "") == "list")
                     {
-                        foreach (WeltaLin.ApiResponse faxResponse in (WeltaLin.ApiList)_fax)
+                        foreach (WeltaLin.ApiResponse faxResponse in (WeltaLin.ApiList)response)
                         {
                             try
                             {
@@ -67,7 +67,7 @@ namespace fax.Ui.MainMenuPanels
                     {
                         try
                         {
-                            addedFaxesList.Add(new fax.Classes.Fax.OutboxFaxes(_fax));
+                            addedFaxesList.Add(new fax.Classes.Fax.OutboxFaxes(response));
                         }
                         catch { }
                         addedfaxCount++;
