@@ -171,14 +171,14 @@ namespace fax.Classes.Contacts
         {
             ListSavedContacts = new List<Contact>();
             ListDownloadContacts = new List<Contact>();
-            ContactsAcessDownload = new Semaphore(1, 1);
+            ContactsAccessDownload = new Semaphore(1, 1);
         }
 
         #endregion
 
         #region Properties
 
-        public static Semaphore ContactsAcessDownload { get; private set; }
+        public static Semaphore ContactsAccessDownload { get; private set; }
 
         public List<Contact> ListSavedContacts { get; private set; }
         public List<Contact> ListDownloadContacts { get; private set; }
@@ -194,7 +194,7 @@ namespace fax.Classes.Contacts
         /// </summary>
         public Contact AddContact(string faxNumber, string name)
         {
-            ContactsAcessDownload.WaitOne();
+            ContactsAccessDownload.WaitOne();
             var contacts = ListSavedContacts.Where(item =>
                 item.FaxNumber.Replace(" ", "").Replace("+", "") == faxNumber.Replace(" ", "").Replace("+", ""))
                 .ToArray();
@@ -208,7 +208,7 @@ namespace fax.Classes.Contacts
                 if (sameName != null && sameName.Length > 0)
                 {
                     // Released here because this early return skips the finally below.
-                    ContactsAcessDownload.Release();
+                    ContactsAccessDownload.Release();
                     return sameName[0];
                 }
                 var result = contacts[0];
@@ -227,7 +227,7 @@ namespace fax.Classes.Contacts
                 }
                 finally
                 {
-                    ContactsAcessDownload.Release();
+                    ContactsAccessDownload.Release();
                 }
                 return result;
             }
@@ -235,7 +235,7 @@ namespace fax.Classes.Contacts
             var contact = Contact.Add(faxNumber, name);
             if (contact != null)
                 ListSavedContacts.Add(contact);
-            ContactsAcessDownload.Release();
+            ContactsAccessDownload.Release();
             return contact;
         }
 
@@ -260,13 +260,13 @@ namespace fax.Classes.Contacts
         public void DeleteContactNumber(string number)
         {
             if (string.IsNullOrEmpty(number)) return;
-            ContactsAcessDownload.WaitOne();
+            ContactsAccessDownload.WaitOne();
             var contacts = ListSavedContacts.Where(item =>
                     item.FaxNumber.Replace(" ", "").Replace("+", "") == number.Replace(" ", "").Replace("+", ""))
                 .ToList();
             if ((contacts == null || contacts.Count == 0))
             {
-                ContactsAcessDownload.Release();
+                ContactsAccessDownload.Release();
                 return;
             }
             // Every saved entry with the matching normalised number is removed, locally and, when
@@ -277,7 +277,7 @@ namespace fax.Classes.Contacts
                     Contact.Delete(item.Uuid);
                 ListSavedContacts.Remove(item);
             });
-            ContactsAcessDownload.Release();
+            ContactsAccessDownload.Release();
         }
 
         /// <summary>
@@ -286,11 +286,11 @@ namespace fax.Classes.Contacts
         /// </summary>
         public void DownloadContacts()
         {
-            ContactsAcessDownload.WaitOne();
+            ContactsAccessDownload.WaitOne();
             var result = ContactsApi.ListContacts();
             if (result == null)
             {
-                ContactsAcessDownload.Release();
+                ContactsAccessDownload.Release();
                 return;
             }
             foreach (ApiResponse resp in result)
@@ -299,7 +299,7 @@ namespace fax.Classes.Contacts
             ListSavedContacts = ListDownloadContacts;
             ListDownloadContacts = new List<Contact>();
             System.GC.Collect();
-            ContactsAcessDownload.Release();
+            ContactsAccessDownload.Release();
             // Raised after the semaphore is released, so handlers may call back into this class.
             if (DownloadContactsCompleted != null)
                 DownloadContactsCompleted(this, new System.EventArgs());
@@ -376,7 +376,7 @@ namespace fax.Classes.Contacts
             {
                 FileStream fs = null;
                 XmlTextWriter writer = null;
-                ContactsAcessDownload.WaitOne();
+                ContactsAccessDownload.WaitOne();
                 try
                 {
                     // FileMode.Create truncates the existing file before writing.
@@ -409,7 +409,7 @@ namespace fax.Classes.Contacts
                         fs.Close();
                         fs.Dispose();
                     }
-                    ContactsAcessDownload.Release();
+                    ContactsAccessDownload.Release();
                 }
             })
             {
