@@ -50,12 +50,12 @@ namespace fax.Classes.Common
             // A null response leaves every property at its default, with Code null and Name null.
             if (resp != null)
             {
-                Code = (string)resp.Get("code", "");
+                Code = resp.Get("code", "");
                 // The rate and date are parsed with the invariant culture so server values read
                 // the same under any user locale. A value that cannot be parsed throws
                 // FormatException.
-                RateToEur = Double.Parse((string)resp.Get("rate_to_eur", "0"), System.Globalization.CultureInfo.InvariantCulture);
-                LastUpdate = DateTime.Parse((string)resp.Get("last_update", "0"), System.Globalization.CultureInfo.InvariantCulture);
+                RateToEur = Double.Parse(resp.Get("rate_to_eur", "0"), System.Globalization.CultureInfo.InvariantCulture);
+                LastUpdate = DateTime.Parse(resp.Get("last_update", "0"), System.Globalization.CultureInfo.InvariantCulture);
                 // The display name is the localized "TXT_<CODE>" text followed by the code, for
                 // example "TXT_EUR" text + " (EUR)".
                 Name = string.Concat(LanguageConstStrings.Current["TXT_" + Code.ToUpper()], " (", Code, ")");

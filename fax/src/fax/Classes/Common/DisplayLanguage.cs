@@ -31,9 +31,9 @@ namespace fax.Classes.Common
         {
             if (resp != null)
             {
-                Code = (string)resp.Get("code", "");
-                NativeName = (string)resp.Get("native_name", "");
-                EnglishName = (string)resp.Get("english_name", "");
+                Code = resp.Get("code", "");
+                NativeName = resp.Get("native_name", "");
+                EnglishName = resp.Get("english_name", "");
 
                 // CultureInfo throws on a code that .NET does not recognise, so one bad entry
                 // aborts the whole list load.

@@ -30,14 +30,14 @@ namespace fax.Classes.Common
         {
             if (resp != null)
             {
-                Code = (string)resp.Get("code", "");
+                Code = resp.Get("code", "");
                 // The prefix has an empty default, so a missing "countryprefix" makes Int32.Parse
                 // throw. A missing "zone" parses as 0.
-                Zone = Int32.Parse((string)resp.Get("zone", "0"), CultureInfo.InvariantCulture);
-                Name = (string)resp.Get("name", "");
-                CountryPrefix = Int32.Parse((string)resp.Get("countryprefix", ""), CultureInfo.InvariantCulture);
-                DefaultCulture = (string)resp.Get("default_culture", "");
-                Parent = (string)resp.Get("parent", "");
+                Zone = Int32.Parse(resp.Get("zone", "0"), CultureInfo.InvariantCulture);
+                Name = resp.Get("name", "");
+                CountryPrefix = Int32.Parse(resp.Get("countryprefix", ""), CultureInfo.InvariantCulture);
+                DefaultCulture = resp.Get("default_culture", "");
+                Parent = resp.Get("parent", "");
             }
         }
 

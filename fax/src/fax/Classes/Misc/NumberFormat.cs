@@ -58,13 +58,13 @@ namespace fax.Classes.Misc
                         val = Math.Round(val,0);
                     else
                     {
-                        decimal x = 0;
+                        decimal whole = 0;
                         do
                         {
                             val = val * 10;
-                            x = decimal.Truncate(val);
+                            whole = decimal.Truncate(val);
                         }
-                        while (val > (decimal)x);
+                        while (val > whole);
                     }
 
                      symbol_value = String.Format(DorroLorUser.CurrentUser.Culture, "{0:c}", val);
