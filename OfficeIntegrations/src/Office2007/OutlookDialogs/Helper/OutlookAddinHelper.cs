@@ -159,50 +159,47 @@ namespace Office2007.OutlookDialogs.Helper {
         public static string HandleSingleSelectedContact(
             ContactItem contact) {
 
-            // The names do not match the fields they hold. workfax holds HomeFaxNumber and btnFax
-            // holds BusinessFaxNumber, and DisplaySelectNumbersControl receives them in the order
-            // business, home, other.
-            string workfax = contact.HomeFaxNumber;
-            workfax = SanitizeFaxNumber(workfax);
+            string homeFax = contact.HomeFaxNumber;
+            homeFax = SanitizeFaxNumber(homeFax);
 
-            bool hasWorkFax = !String.IsNullOrEmpty(workfax);
+            bool hasHomeFax = !String.IsNullOrEmpty(homeFax);
 
-            string faxprivate = contact.OtherFaxNumber;
-            faxprivate = SanitizeFaxNumber(faxprivate);
+            string otherFax = contact.OtherFaxNumber;
+            otherFax = SanitizeFaxNumber(otherFax);
 
-            bool hasPrivateFax = !String.IsNullOrEmpty(faxprivate);
+            bool hasOtherFax = !String.IsNullOrEmpty(otherFax);
 
-            string btnFax = contact.BusinessFaxNumber;
-            btnFax = SanitizeFaxNumber(btnFax);
+            string businessFax = contact.BusinessFaxNumber;
+            businessFax = SanitizeFaxNumber(businessFax);
 
-            bool hasBtnFax = !String.IsNullOrEmpty(btnFax);
+            bool hasBusinessFax = !String.IsNullOrEmpty(businessFax);
 
             string name = GetDisplayName(contact);
             string quotedName = EscapeQuotedArgumentPart(name);
 
-            if (!hasWorkFax && hasBtnFax && !hasPrivateFax)
+            if (!hasHomeFax && hasBusinessFax && !hasOtherFax)
                 return "recipient=\""
-                    + btnFax + "\";\"" + quotedName + "\" ";
+                    + businessFax + "\";\"" + quotedName + "\" ";
 
-            else if (!hasWorkFax && !hasBtnFax && hasPrivateFax)
+            else if (!hasHomeFax && !hasBusinessFax && hasOtherFax)
                 return "recipient=\""
-                    + faxprivate + "\";\"" + quotedName + "\" ";
+                    + otherFax + "\";\"" + quotedName + "\" ";
 
-            else if (hasWorkFax && !hasBtnFax && !hasPrivateFax) {
+            else if (hasHomeFax && !hasBusinessFax && !hasOtherFax) {
                 return "recipient=\""
-                    + workfax + "\";\"" + quotedName + "\" ";
+                    + homeFax + "\";\"" + quotedName + "\" ";
             }
 
             // This point is reached either with no numbers or with two or more numbers. Only the
             // second case goes on to the selection dialog.
-            if (!hasPrivateFax && !hasWorkFax && !hasBtnFax) {
+            if (!hasOtherFax && !hasHomeFax && !hasBusinessFax) {
 
                 LogFile.Log("No valid Fax Number Found", true);
                 return "";
             }
             using (Dialog contactDialog = new Dialog()) {
 
-                contactDialog.DisplaySelectNumbersControl(btnFax, workfax, faxprivate, name);
+                contactDialog.DisplaySelectNumbersControl(businessFax, homeFax, otherFax, name);
 
                 if (contactDialog.ShowDialog() == DialogResult.OK) {
                     if (contactDialog.CurrentControl is SelectFaxNumber) {
