@@ -78,8 +78,8 @@ namespace fax.Ui.Controls
 			// calculate text height of 2 line
 			int imgystart = 0;
 
-			// Example: Height 80 with a 13-pixel line that fits gives imgystart (80 - 24 - 13) / 2 + 2
-			// = 23.
+			// Example: Height 80 with a 13-pixel line that fits gives imgystart
+			// (80 - 24 - 13) / 2 + 2 = 23.
 			if( this.Width - 20 > (int)sz.Width )
 			{ imgystart = (int)((this.Height - 24 - sz.Height)/2) + 2; }
 			else
